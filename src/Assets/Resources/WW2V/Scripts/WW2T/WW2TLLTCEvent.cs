@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using UnityEngine;
+
+public class WW2TLLTCEvent : WW2TEvent
+{
+    public int originLocationID;
+    public int leaderID;
+
+    private Location location;
+    private Leader leader;
+    
+    public WW2TLLTCEvent()
+    {
+
+    }
+
+    public WW2TLLTCEvent(
+        bool isBlocking_,
+        string previousActor_,
+        Leader leader_) : base(isBlocking_, previousActor_)
+    {
+        leaderID = leader_.id;
+    }
+
+    public override void IsInitialized()
+    {
+        base.IsInitialized();
+        leader = (Leader)ww2t.scenario.GetCounterByID(leaderID);
+        hasBeenDisplayed = false;
+    }
+
+    public override void Free()
+    {
+        ww2t.scenarioPlayer.GetCurrentPhase().Refresh();
+    }
+
+    public override void Display()
+    {
+        List<Unit> sourceUnits = new List<Unit>();
+        List<Unit> enemyUnits = new List<Unit>();
+        if (ww2t.scenario.phaseName == Scenario.PHASE_NAME_MOVEMENT && leader.owner == ww2t.scenario.attacker && leader.hasMoved)
+        {
+            MovingStack movingStack = ww2t.scenario.GetLastMovingStackAtLocation(leader.location);
+            if (movingStack != null)
+            {
+                enemyUnits = movingStack.GetUnits();
+            }
+        }
+        else
+        {
+            enemyUnits = leader.location.GetUnits(leader.owner);
+        }
+        foreach (Unit unit in enemyUnits)
+        {
+            if (unit.GetMorale() < leader.GetMorale())
+            {
+                sourceUnits.Add(unit);
+            }
+        }
+        int mcDrm = (leader.GetLeadershipDRM() < 0) ? Mathf.Abs(leader.GetLeadershipDRM()) : 0;
+        PinTaskCheck pinTaskCheck = new PinTaskCheck(sourceUnits, mcDrm, false);
+
+        ViewEvent viewEvent = new ViewEvent(leader.location);
+        viewEvent.AddLine();
+        viewEvent.AddValue("LLTC");
+        viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(leader.owner), Color.blue);
+        viewEvent.AddLine();
+        viewEvent.AddValue("Units failed PTC ");
+        foreach (Unit unit in sourceUnits)
+        {
+            viewEvent.AddValue("#" + unit.id + " ");
+        }
+        viewEvent.AddLine();
+        viewEvent.AddValue("Pinned " + pinTaskCheck.unitsPinned.ToString(), Color.red);
+        ww2t.game.vM.Display("ShowEvent", new object[] { viewEvent });
+        hasBeenDisplayed = true;
+    }
+}

@@ -1,0 +1,5 @@
+public class JSONResult {
+    public string result;
+    public object payload;
+    public JSONResult() {}
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class Flamethrower : SupportWeapon {
+
+	public Flamethrower () : base() {
+	}
+
+	public Flamethrower (
+		string nationality_,
+		string owner_, 
+		SWCapability cap, 
+		int locationID_
+	) : base () {
+		this.nationality = nationality_;
+		this.setupCondition = SetupCondition.DEFAULT ();
+		this.owner = owner_;
+		this.variant = cap.variant;
+		this.fp = cap.fp;
+		this.range = cap.range;
+		this.pp = cap.pp;
+		this.rateOfFire = cap.rateOfFire;
+		this.repairNumber = cap.repairNumber;
+		this.breakdownNumber = cap.breakdownNumber;
+		this.removalNumber = cap.removalNumber;
+		this.locationID = locationID_;
+	}
+
+	public override void IsInitialized() {
+		base.IsInitialized ();
+	}
+
+	public override bool HasFirepower() {
+		return true;
+	}
+		
+	public override void Malfunction () {
+        vM.Log("Flamethrower # " + this.id + " ran out of fuel and is removed from play");
+		Destroy ();
+	}
+}
