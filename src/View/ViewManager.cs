@@ -83,7 +83,7 @@ public class ViewManager {
 		}
 	}
 		
-	public void Display(string method, object[] paras){
+	public void Display(string method, params object[] paras){
 		try
 		{
 			List<ViewDispatcher> mIs = methods[method];

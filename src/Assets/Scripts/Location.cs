@@ -9,6 +9,7 @@ public class Location : AbstractFact
     public static string TYPE_EXTERNAL = "external";
     public static string TYPE_BASE = "base";
     public static string TYPE_SEWAGE = "sewage";
+    public static int LEVEL_GROUND = 0;
 
 
     // %%%%% INSTANCE VARIABLES %%%%%

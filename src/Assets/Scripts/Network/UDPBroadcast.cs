@@ -16,8 +16,8 @@ public class UDPBroadcast {
 	}
 
 	public void StartBroadcastingIP() {
-		sender = new UdpClient(Net.BROADCAST_PORT, AddressFamily.InterNetwork);
-		IPEndPoint recIPEP = new IPEndPoint(IPAddress.Broadcast, Net.BROADCAST_PORT);
+		sender = new UdpClient(0, AddressFamily.InterNetwork);
+		IPEndPoint recIPEP = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("WW2T_BROADCAST_ADDRESS") ?? "255.255.255.255"), Net.BROADCAST_PORT);
         sender.Connect(recIPEP);
 	}
 

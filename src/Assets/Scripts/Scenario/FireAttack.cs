@@ -241,7 +241,7 @@ public class FireAttack  {
 			if(isFactory) {
 				bool AreAllLocationAtFactory = true;
 				foreach(Location l in fG.locations) {
-					if(l.terrain != factoryBuilding as Terrain) {
+					if(l.terrain != factoryBuilding) {
 						AreAllLocationAtFactory = false;
 						break;
 					}

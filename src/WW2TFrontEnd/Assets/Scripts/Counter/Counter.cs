@@ -61,7 +61,7 @@ public class Counter : AbstractFact {
 	
 
 	public virtual void Show() {
-		vM.Display("ShowCounter", new object[] { this });
+		vM.Display("RefreshCounter", new object[] { this });
 	}
 
 

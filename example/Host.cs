@@ -1,0 +1,82 @@
+// The host program. It does Unity's part for the game's scripts and no more: it sets the data folder,
+// creates the scene's loader, runs frames, prints the console's log lines on standard output, and reads
+// standard input a line at a time:
+//   click <label>   clicks the active, interactable button with that label
+//   buttons         prints the labels of the active buttons
+//   quit            ends the program (so does the end of input)
+//   anything else   is typed into the console's input field and submitted, as a user does
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host {
+	public static Game game;
+
+	public static void Main(string[] args) {
+		Start(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Data"));
+		string line;
+		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+			Console.WriteLine("> " + line);
+			Run(line.Trim());
+		}
+		UnityEngine.Object.Destroy(game.gameObject);
+		Engine.Step();
+	}
+
+	// Start. Sets the data folder, creates the scene's loader and runs the first frame.
+	public static Game Start(string dataPath) {
+		Application.dataPath = dataPath;
+		new GameObject("Loader").AddComponent<Loader>();
+		Engine.Step();
+		game = GameObject.Find("/Game(Clone)").GetComponent<Game>();
+		game.vM.AddView(new StandardOutputView());
+		return game;
+	}
+
+	// Run. One line of input, then frames until a log that is read has been read.
+	public static void Run(string line) {
+		if (line.StartsWith("click ")) {
+			Button button = Buttons().FirstOrDefault(b => b.interactable && Label(b) == line.Substring(6).Trim());
+			if (button != null) {
+				button.onClick.Invoke();
+			} else {
+				Console.WriteLine("No active button: " + line.Substring(6).Trim());
+			}
+		} else if (line == "buttons") {
+			Console.WriteLine("Buttons: " + string.Join(" | ", Buttons().Select(b => Label(b) + (b.interactable ? "" : " (disabled)"))));
+		} else if (line != string.Empty) {
+			InputField inputField = game.iM.consoleInput.inputField;
+			inputField.text = line;
+			inputField.onEndEdit.Invoke(line);
+		}
+		do {
+			Engine.Step();
+		} while (game.ww2t.isLogReadFromDisk);
+	}
+
+	private static Button[] Buttons() {
+		return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.gameObject.activeInHierarchy && b.enabled).ToArray();
+	}
+
+	// Label. The button's text; a button whose text the scene would have held goes by its name.
+	private static string Label(Button b) {
+		string text = b.GetComponentInChildren<Text>().text;
+		return string.IsNullOrEmpty(text) ? b.gameObject.name : text;
+	}
+
+	// StandardOutputView. The console's log lines, printed.
+	private class StandardOutputView : View {
+		public void Initialize(ViewManager vM) {
+		}
+
+		public void Log(string log) {
+			Console.WriteLine(log);
+		}
+
+		public void Log(string log, int logType) {
+			Console.WriteLine((logType == Game.LOG_TYPE_ERROR ? "Error: " : "") + log);
+		}
+	}
+}

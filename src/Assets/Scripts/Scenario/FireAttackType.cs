@@ -1,0 +1,8 @@
+public enum FireAttackType {
+	PrepFire,
+	FirstFire,
+	FinalFire,
+	AdvancingFire,
+	ThrownDC,
+	PlacedDC
+}

@@ -1,0 +1,5 @@
+public enum TerrainLinecastIdentifierType {
+	Location,
+	HexSide,
+	HexVertex
+}

@@ -1,0 +1,3 @@
+public enum RulePriority {
+	NORMAL = 120
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+// Loader. The scene's loader: makes the Game object (from the prefab "Game") and shows the main menu.
+public class Loader : MonoBehaviour {
+
+  void Start() {
+    Game game = GameObject.Find("/Game(Clone)").GetComponent<Game>();
+    // the prefab's art is missing: blank placeholders
+    game.spriteMaterials = new Material[5];
+    game.terrainColliderSpriteBuildingWoodPrefabs = game.terrainColliderSpriteBuildingStonePrefabs = game.terrainColliderSpriteGrainPrefabs =
+      game.terrainColliderSpriteWoodPrefabs = game.terrainColliderSpriteTerrainPrefabs = new GameObject[37];
+    game.Initialize(GameMode.None);
+  }
+}

@@ -1,0 +1,7 @@
+public enum WW2TMode {
+  None,
+  MapEditor,
+  ScenarioEditor,
+  ScenarioPlayer,
+  Scenario
+}
