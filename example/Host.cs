@@ -5,6 +5,8 @@
 //   buttons         prints the labels of the active buttons
 //   quit            ends the program (so does the end of input)
 //   anything else   is typed into the console's input field and submitted, as a user does
+// Arguments: an optional data folder; --webservice also starts the web service's stand-in server.
+// The LAN broadcast goes to this machine unless WW2T_BROADCAST_ADDRESS says otherwise.
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +17,13 @@ public static class Host {
 	public static Game game;
 
 	public static void Main(string[] args) {
-		Start(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Data"));
+		if (Environment.GetEnvironmentVariable("WW2T_BROADCAST_ADDRESS") == null) {
+			Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", "127.0.0.1");
+		}
+		if (args.Contains("--webservice")) {
+			new WebServiceServer().Start(new Uri(WebService.DEFAULT_URL).Port);
+		}
+		Start(args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine(AppContext.BaseDirectory, "Data"));
 		string line;
 		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			Console.WriteLine("> " + line);

@@ -7,6 +7,7 @@ public class Loader : MonoBehaviour {
     Game game = GameObject.Find("/Game(Clone)").GetComponent<Game>();
     // the prefab's art is missing: blank placeholders
     game.spriteMaterials = new Material[5];
+    game.audioClips = new AudioClip[3];
     game.terrainColliderSpriteBuildingWoodPrefabs = game.terrainColliderSpriteBuildingStonePrefabs = game.terrainColliderSpriteGrainPrefabs =
       game.terrainColliderSpriteWoodPrefabs = game.terrainColliderSpriteTerrainPrefabs = new GameObject[37];
     game.Initialize(GameMode.None);
