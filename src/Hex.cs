@@ -61,12 +61,12 @@ public class Hex: AbstractFact
 		locations = new List<Location>();
 		locationsByType = new Dictionary<string, SortedDictionary<int, Location>>();
 		locationsByID = new Dictionary<int, Location>();
-		ww2t.map.RegisterTerrain(this, terrain_);
 		hexSides = new List<HexSide>();
 		foreach (Direction d in Map.ALL_DIRECTIONS)
 		{
 			hexSides.Add(new HexSide(this, d, terrain_));
 		}
+		ww2t.map.RegisterTerrain(this, terrain_);
 
 		AddLocation(Location.TYPE_CENTER, level_, height_, terrain_);
 

@@ -36,6 +36,7 @@ public class ScenarioEditor : AbstractFact {
 		string md5 = string.Empty;
 		Scenario scenario = Scenario.LoadScenario(filename, vM, ref md5, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
 		if (scenario != null) {
+			ww2t.Remove(ww2t.scenario);
 			ww2t.scenario = scenario;
 			ww2t.Add(ww2t.scenario);
 			vM.fileInspector.SetActive(false);
@@ -113,13 +114,14 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			MMCCapability mmcc = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality_, clazz_, type, variant_);
 			Infantry mmc = null;
-			if (type == typeof(Squad).ToString()) {
+			if (mmcc != null && type == typeof(Squad).ToString()) {
 				mmc = new Squad(nationality_, owner_, mmcc, locationID);
-			} else if (type  == typeof(HalfSquad).ToString()) {
+			} else if (mmcc != null && type  == typeof(HalfSquad).ToString()) {
 				mmc = new HalfSquad(nationality_, owner_, mmcc, locationID);
 			}
 			if (mmc != null) {
 				ww2t.scenario.AddCounter(mmc);
+				vM.Log("Unit #" + mmc.id + "(" + type + " " + mmcc.fp + "-" + mmcc.range + "-" + mmcc.morale + ") added");
 			}
 			ww2t.inspection.Refresh();
 		} else {
@@ -141,11 +143,12 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			SMCCapability smcc = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality_, type, morale_, leadershipDRM_);
 			SMC smc = null;
-			if (type == typeof(Leader).ToString()) {
+			if (smcc != null && type == typeof(Leader).ToString()) {
 				smc = new Leader(nationality_, owner_, smcc, locationID);
 			} 
 			if (smc != null) {
 				ww2t.scenario.AddCounter(smc);
+				vM.Log("Unit #" + smc.id + "(" + type + " " + smcc.morale + "-" + smcc.leadershipDRM + ") added");
 			}
 			ww2t.inspection.Refresh();		
 		} else {
@@ -163,19 +166,20 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			SWCapability swc = ww2t.nationalCapabilitiesChart.GetSWCapability(nationality_, type, variant_);
 			SupportWeapon sw = null;
-			if (type == typeof(LightMachineGun).ToString()) {
+			if (swc != null && type == typeof(LightMachineGun).ToString()) {
 				sw = new LightMachineGun(nationality_, owner_, swc, locationID);
-			} else if (type == typeof(MediumMachineGun).ToString()) {
+			} else if (swc != null && type == typeof(MediumMachineGun).ToString()) {
 				sw = new MediumMachineGun(nationality_, owner_, swc, locationID);
-			} else if (type == typeof(HeavyMachineGun).ToString()) {
+			} else if (swc != null && type == typeof(HeavyMachineGun).ToString()) {
 				sw = new HeavyMachineGun(nationality_, owner_, swc, locationID);
-			} else if (type == typeof(Flamethrower).ToString()) {
+			} else if (swc != null && type == typeof(Flamethrower).ToString()) {
 				sw = new Flamethrower(nationality_, owner_, swc, locationID);
-			} else if (type == typeof(DemolitionCharge).ToString()) {
+			} else if (swc != null && type == typeof(DemolitionCharge).ToString()) {
 				sw =  new DemolitionCharge(nationality_, owner_, swc, locationID);
 			}
 			if (sw != null) {
 				ww2t.scenario.AddCounter(sw);
+				vM.Log("SW #" + sw.id + "(" + type + " " + swc.fp + "-" + swc.range + ") added");
 			}
 			ww2t.inspection.Refresh();
 		} else {
@@ -217,15 +221,21 @@ public class ScenarioEditor : AbstractFact {
 	
 	public void Command_RemoveCounterByID(string actor, int counterID) {
 		Counter c = ww2t.scenario.GetCounterByID(counterID);
-		if (c != null) {
+		if (c != null && c.Is(typeof(Unit))) {
+			((Unit) c).RemoveFromPlay();
+		} else if (c != null) {
 			ww2t.scenario.RemoveCounter(c);
 		}		
 	}
 	
 	public void Command_RemoveCounter(string actor) {
 		foreach (PlayerCounter counter in ww2t.selection.GetPlayerCounters(actor).ToArray()) {
-			counter.Deselect(actor);
-			ww2t.scenario.RemoveCounter(counter);
+			ww2t.selection.DeselectCounterOnRemove(counter);
+			if (counter.Is(typeof(Unit))) {
+				((Unit) counter).RemoveFromPlay();
+			} else {
+				ww2t.scenario.RemoveCounter(counter);
+			}
 		}
 		ww2t.inspection.Refresh();
 	}

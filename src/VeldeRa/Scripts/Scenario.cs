@@ -368,7 +368,7 @@ public class Scenario : AbstractFact
 
 		public Sniper GetSniper(string owner)
 		{
-			return sniperByOwner[owner];
+			return sniperByOwner.ContainsKey(owner) ? sniperByOwner[owner] : null;
 		}
 
 		public void ResetFireGroups()

@@ -92,7 +92,7 @@ public class MapEditor : AbstractFact
         Location toLocation = ww2t.map.GetLocationByID(Int32.Parse(locationToID));
 
         LineOfSight line = new LineOfSight(ww2t, fromLocation, toLocation);
-        Debug.Log("hasLOS " + line.hasLOS + " hindrance " + line.hindranceDRM);
+        vM.Log("hasLOS " + line.hasLOS + " hindrance " + line.hindranceDRM);
         vM.Display("ShowLOS", new object[] { line});    
     }
 

@@ -520,10 +520,10 @@ public class ToolBarInput : MonoBehaviour, InputInterface
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "NewMap", new object[] { "5", "5" });
                 break;
             case "Add Road":
-                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRoad", new object[] { "dirtroad_0", "0" });
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRoad", new object[] { Road.TYPE_DIRT, "0", "0" });
                 break;
             case "Add Building":
-                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddBuilding", new object[] { "woodenbuilding", "woodenbuilding_0", "0.5", "0.0" });
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWoodenBuilding", new object[] { "1", "0", "0", "1" });
                 break;
             case "Rotate":
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "RotateTerrainDefault");
