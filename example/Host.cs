@@ -17,9 +17,6 @@ public static class Host {
 	public static Game game;
 
 	public static void Main(string[] args) {
-		if (Environment.GetEnvironmentVariable("WW2T_BROADCAST_ADDRESS") == null) {
-			Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", "127.0.0.1");
-		}
 		if (args.Contains("--webservice")) {
 			new WebServiceServer().Start(new Uri(WebService.DEFAULT_URL).Port);
 		}
@@ -35,6 +32,9 @@ public static class Host {
 
 	// Start. Sets the data folder, creates the scene's loader and runs the first frame.
 	public static Game Start(string dataPath) {
+		if (Environment.GetEnvironmentVariable("WW2T_BROADCAST_ADDRESS") == null) {
+			Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", "127.0.0.1");
+		}
 		Application.dataPath = dataPath;
 		new GameObject("Loader").AddComponent<Loader>();
 		Engine.Step();

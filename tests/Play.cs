@@ -25,6 +25,57 @@ public class Play : IDisposable {
 		game = Host.Start(dataPath);
 	}
 
+	// SET_UP. The sample match loaded hotseat and set up by both sides: the Rally phase, the German's screen.
+	public static string[] SET_UP = {
+		"click Play Match",
+		"click Hotseat",
+		"click TestMatch",
+		"click Load",
+		"SetRandomSeed 1",
+		"click Switch Player",
+		"click End Inspection",
+		"click Switch Player",
+		"click End Inspection",
+		"click Switch Player",
+		"SelectCounter 6",
+		"SelectCounter 8",
+		"SelectLocation 48",
+		"SetupUnit",
+		"ConcealUnit",
+		"DeselectAll",
+		"SelectCounter 7",
+		"SelectHex 4 2",
+		"SetupUnit",
+		"SelectHex 4 3",
+		"CreateDummyUnit",
+		"CommitSetup",
+		"click Switch Player",
+		"SelectCounter 2",
+		"SelectCounter 3",
+		"SelectCounter 4",
+		"SelectHex 2 2",
+		"SetupUnit",
+		"DeselectAll",
+		"SelectCounter 5",
+		"SelectCounter 4",
+		"SetupAssignSW",
+		"CommitSetup",
+		"click Switch Player",
+		"SelectCounter 11",
+		"SelectHex 3 2",
+		"PlaceSniper",
+		"CommitSniperPlacement",
+		"click Switch Player",
+		"SelectCounter 10",
+		"SelectHex 5 3",
+		"PlaceSniper",
+		"CommitSniperPlacement",
+		"click Switch Player",
+		"EndPhase",
+		"click Switch Player",
+		"EndPhase"
+	};
+
 	public WW2T ww2t {
 		get { return game.ww2t; }
 	}

@@ -34,6 +34,11 @@ public class WebServiceInput : MonoBehaviour, InputInterface {
 		buttonCreateMatchRatedNo = GameObject.Find("Create Match Rated No").GetComponent<Button>();
 		buttonCreateMatchRoleAttacker = GameObject.Find("Create Match Role Attacker").GetComponent<Button>();
 		buttonCreateMatchRoleDefender = GameObject.Find("Create Match Role Defender").GetComponent<Button>();
+		// the scene wired these buttons' clicks
+		buttonCreateMatchRatedYes.onClick.AddListener(CreateMatchSelectRatedYes);
+		buttonCreateMatchRatedNo.onClick.AddListener(CreateMatchSelectRatedNo);
+		buttonCreateMatchRoleAttacker.onClick.AddListener(CreateMatchSelectAttacker);
+		buttonCreateMatchRoleDefender.onClick.AddListener(CreateMatchSelectDefender);
 	}
 
 	public void OnPointerEnter(string item) {}

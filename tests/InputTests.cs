@@ -1,0 +1,114 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The panels' Inputs: each click reaches its command and the command's effect shows.
+public class InputTests {
+	private static string[] hotseat = { "click Play Match", "click Hotseat", "click TestMatch", "click Load" };
+
+	private static T Input<T>(string path) {
+		return GameObject.Find(path).GetComponent<T>();
+	}
+
+	// What the user types into the file inspector's name field.
+	private static void TypeFileName(string name) {
+		Input<FileExplorerView>("/Canvas/Layout/Center/Center/Spacer/File Inspector").inputField.text = name;
+	}
+
+	[Fact]
+	public void AHotseatMatchIsCreatedAndLoadedFromTheFileInspector() {
+		using (Play play = new Play()) {
+			Assert.Contains("| TestMatch", play.Run("click Play Match", "click Hotseat", "buttons"));
+			play.Run("click Create", "click Select Scenario");
+			Assert.Contains("| TestScenario", play.Run("buttons"));
+			play.Run("click TestScenario", "click Defender", "click Create Match");
+			Assert.Contains("<hostRole>scenarioDefender</hostRole>", play.File(Game.CONFIG_DIR_MATCHES, "TestScenario"));
+			play.Run("click TestScenario", "click Load");
+			Assert.Equal(WW2TMode.Scenario, play.ww2t.ww2tmode);
+			Assert.Equal("TestScenario", play.ww2t.match.name);
+		}
+	}
+
+	[Fact]
+	public void LoadOpensTheFileInTheEditorThatAskedForIt() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Map", "click Select Map", "click TestMap", "click Load");
+			Assert.Equal(WW2TMode.MapEditor, play.ww2t.ww2tmode);
+			Assert.NotNull(play.ww2t.map);
+			play.Run("click Close Map", "click Exit Map Editor", "click Edit Scenario", "click Select Scenario", "click TestScenario", "click Load");
+			Assert.Equal("TestScenario", play.ww2t.scenario.name);
+			Assert.Equal(10, play.ww2t.scenario.counters.Count);
+		}
+	}
+
+	[Fact]
+	public void TheGameBarSavesSwitchesWritesAndReadsLogsAndExits() {
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			Input<GameBarInput>("Canvas/Layout/GameBar").OnPointerEnter(GameBarView.BUTTON_EXIT_PLAY);
+			Assert.Equal("Exit Play", GameObject.Find("Canvas/Tooltip").GetComponentInChildren<Text>().text);
+			play.Run("click Save Match");
+			Assert.Contains("<lastSave>TestMatch_TestScenario_", play.File(Game.CONFIG_DIR_MATCHES, "TestMatch"));
+			play.Run("click Save Match As...");
+			TypeFileName("Saved");
+			play.Run("click Save Match As");
+			Assert.Contains("<name>Saved</name>", play.File(Game.CONFIG_DIR_MATCHES, "Saved"));
+			play.Run("click Write Log...");
+			TypeFileName("game");
+			play.Run("click Start Log", "click Switch Player", "SelectHex 5 2", "click Stop Log", "DeselectAll");
+			Assert.Equal(play.ww2t.scenario.defender, play.ww2t.guiActor);
+			Assert.False(play.ww2t.isLogWrittenToDisk);
+			Assert.Contains("scenarioDefender SelectHex True True True 5 2", play.File(Game.CONFIG_DIR_LOG, "game"));
+			string printed = play.Run("click Read Log...", "click game", "click Load Log");
+			Assert.Contains("scenarioDefender: SelectHex 5 2", printed);
+			Assert.Contains("Log file read", printed);
+			play.Run("click Exit Play");
+			Assert.Equal(WW2TMode.None, play.ww2t.ww2tmode);
+		}
+	}
+
+	[Fact]
+	public void TheInspectorsSelectWhatIsClicked() {
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			string actor = play.ww2t.guiActor;
+			InspectorHexInput hex = Input<InspectorHexInput>("Canvas/Layout/Center/Right/Hex Inspector");
+			play.Run("SelectHex 2 2");
+			hex.ClickedSetupAreaSelect(0);
+			Assert.Equal(0, play.ww2t.selection.GetSetupArea(actor).id);
+			play.Run("SelectHex 5 2");
+			hex.Clicked(1);
+			Assert.Equal(32, play.ww2t.selection.GetLocations(actor).Single().id);
+
+			play.Run("InspectPlayerCountersNew 2 2", "InspectPlayerCountersAdd 5 2", "click Button Attacker");
+			InspectorCountersView counters = Input<InspectorCountersView>("Canvas/Layout/Center/Left/Counter Inspector");
+			int id = counters.counterRowsColsToID[new KeyPair(1, 1)];
+			Input<InspectorCountersInput>("Canvas/Layout/Center/Left/Counter Inspector").Clicked(1, 1);
+			Assert.Equal(actor, ((PlayerCounter)play.ww2t.GetCounterByID(id)).owner);
+			Assert.Equal(id, play.ww2t.selection.GetPlayerCounters(actor).Single().id);
+		}
+	}
+
+	[Fact]
+	public void TheScenarioDescriptionOpensAndCloses() {
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			Input<MapToolBarInput>("Canvas/Layout/Center/Center/Panel MapToolBar").Clicked(MapToolBarView.TOOLTIP_SCENARIO_DESCRIPTION);
+			Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text.Contains("control the stone building"));
+			play.Run("click Close");
+			Assert.DoesNotContain("| Close", play.Run("buttons"));
+		}
+	}
+
+	[Fact]
+	public void AnEventIsLocatedAndDismissedFromThePanel() {
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			play.Run("click Event Detail Show");
+			play.Run("click Event Detail Dismiss");
+			Assert.DoesNotContain("Event Detail", play.Run("buttons"));
+		}
+	}
+}

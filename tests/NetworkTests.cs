@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+// The web service client against the stand-in server, and commands received as network lines.
+public class NetworkTests : IDisposable {
+	private WebServiceServer server = new WebServiceServer();
+	private static string[] hotseat = { "click Play Match", "click Hotseat", "click TestMatch", "click Load" };
+
+	public NetworkTests() {
+		int port = FreePort();
+		server.Start(port);
+		Environment.SetEnvironmentVariable("WW2T_WEBSERVICE_URL", "http://127.0.0.1:" + port + "/");
+	}
+
+	public void Dispose() {
+		server.Stop();
+		Environment.SetEnvironmentVariable("WW2T_WEBSERVICE_URL", null);
+	}
+
+	private static int FreePort() {
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	[Fact]
+	public void AUserRegistersLogsInCreatesAMatchAndHostsIt() {
+		using (Play play = new Play()) {
+			play.Run("click Play Match", "click Online");
+			string printed = play.Run("WSRegister alice secret alice@example.org", "WSRegister alice other a@example.org", "WSLogin alice wrong", "buttons");
+			Assert.Contains("User alice registered", printed);
+			Assert.Contains("Error: Web service: user name alice is taken", printed);
+			Assert.Contains("Error: Web service: wrong user name or password", printed);
+			Assert.DoesNotContain("Logout", printed);
+			play.Run("WSLogin alice secret", "click Create Match", "click Create Match Role Defender", "click Select Scenario", "click TestScenario", "click Save Match");
+			Assert.Contains("Match 1: TestScenario, status 0, rated 0, host alice", play.Run("click My Matches"));
+			printed = play.Run("click 1", "click Host Match (last Save)", "");
+			Assert.Contains("Hosting match 1 (TestScenario) in room ww2t-match-1", printed);
+			Assert.Contains("Joined room, waiting for other player", printed);
+			ScenarioPlayer sP = play.ww2t.scenarioPlayer;
+			Assert.Equal((Scenario.MULTIPLAYER_TYPE_WAN, ScenarioPlayer.MULTIPLAYER_ROLE_MASTER, Scenario.SCENARIO_DEFENDER, "TestScenario"),
+				(sP.multiPlayerChoice, sP.masterOrClientChoice, sP.attackerOrDefenderChoice, sP.scenarioFileNameChoice));
+		}
+	}
+
+	[Fact]
+	public void AGuestAppliesIsAcceptedAndJoins() {
+		using (Play play = new Play()) {
+			play.Run("click Play Match", "click Online", "WSRegister alice secret a@example.org", "WSRegister bob pw b@example.org",
+				"WSLogin alice secret", "WSCreateMatch TestScenario 1 scenarioAttacker", "WSLogout", "WSLogin bob pw");
+			Assert.Contains("Error: Web service: you can't join match 1", play.Run("WSJoinMatch 1"));
+			play.Run("click New Matches", "click 1", "click Apply to Match", "WSLogout", "WSLogin alice secret",
+				"click My Matches", "click 1", "click List Applications", "click bob", "click Accept Application", "WSLogout", "WSLogin bob pw");
+			string printed = play.Run("click My Matches", "click 1", "click Join Match", "");
+			Assert.Contains("Match 1: TestScenario, status 1, rated 1, host alice, guest bob", printed);
+			Assert.Contains("Joining match 1 in room ww2t-match-1", printed);
+			Assert.Contains("Joined room, waiting for other player", printed);
+			Assert.Equal(ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, play.ww2t.scenarioPlayer.masterOrClientChoice);
+		}
+	}
+
+	[Fact]
+	public void AnUnreachableServerIsAnErrorInTheConsole() {
+		Environment.SetEnvironmentVariable("WW2T_WEBSERVICE_URL", "http://127.0.0.1:" + FreePort() + "/");
+		using (Play play = new Play()) {
+			play.Run("click Play Match", "click Online");
+			Assert.Contains("Error: Web service: POST http://127.0.0.1:", play.Run("WSLogin alice secret"));
+			Assert.Contains("Login", play.Run("buttons"));
+		}
+	}
+
+	[Fact]
+	public void TheLANHostsBroadcastReachesAListeningClient() {
+		Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", "127.0.0.1");
+		int broadcastPort = Net.BROADCAST_PORT;
+		Net.BROADCAST_PORT = FreePort();
+		try {
+			using (Play play = new Play()) {
+				string printed = play.Run("click Play Match", "click LAN (Host)", "click TestMatch", "click Load", "click LAN (Client)");
+				Assert.Contains("Master started\nMaster initialized", printed);
+				Assert.Contains("Waiting for master to start game...", printed);
+				for (int i = 0; i < 600 && !printed.Contains("Connected to Master"); i++) {
+					printed += play.Run("");
+					Thread.Sleep(1);
+				}
+				Assert.Contains("Waiting for other player to join ...\nConnecting to Master...\nConnected to Master", printed);
+			}
+		} finally {
+			Net.BROADCAST_PORT = broadcastPort;
+		}
+	}
+
+	[Fact]
+	public void ACommandLineFromTheNetworkRunsAsTheOtherPlayers() {
+		string line;
+		using (Play other = new Play()) {
+			other.Run(hotseat);
+			other.Run("WriteLogFile net", "click Switch Player", "SelectHex 5 2", "StopLogFile");
+			line = other.File(Game.CONFIG_DIR_LOG, "net").Split('\n').Single(l => l.Contains("SelectHex"));
+		}
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			play.ww2t.ParseNetworkCommandString(line);
+			Assert.Equal(48, play.ww2t.selection.GetLocations(play.ww2t.scenario.defender).Single().id);
+			Assert.Empty(play.ww2t.selection.GetLocations(play.ww2t.guiActor));
+			play.ww2t.ParseNetworkCommandString("hello there");
+			Assert.Equal(48, play.ww2t.selection.GetLocations(play.ww2t.scenario.defender).Single().id);
+		}
+	}
+}
