@@ -102,7 +102,7 @@ public class WW2TRoutEvent : WW2TEvent
                             ViewEvent viewEvent = new ViewEvent(unit.location);
                             viewEvent.AddLine();
                             viewEvent.AddValue("Interdiction!");
-                            viewEvent.AddValue(enemyNationality, Color.blue);
+                            viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(enemyNationality), Color.blue);
                             viewEvent.AddLine();
                             vM.Log("Infantry is interdicted in Open Ground, must pass NMC");
                             MoraleCheckResult moraleCheckResult = unit.MoraleCheck(0);
