@@ -10,6 +10,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -68,10 +69,12 @@ public static class Host {
 		return UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.gameObject.activeInHierarchy && b.enabled).ToArray();
 	}
 
-	// Label. The button's text; a button whose text the scene would have held goes by its name.
+	// Label. The button's text; an icon button goes by its tooltip's item, and a button whose text the scene
+	// would have held by its name.
 	private static string Label(Button b) {
 		string text = b.GetComponentInChildren<Text>().text;
-		return string.IsNullOrEmpty(text) ? b.gameObject.name : text;
+		string item = (string)typeof(ButtonEventHandler).GetField("item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b.GetComponent<ButtonEventHandler>());
+		return !string.IsNullOrEmpty(text) ? text : item ?? b.gameObject.name;
 	}
 
 	// StandardOutputView. The console's log lines, printed.

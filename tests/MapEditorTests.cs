@@ -32,7 +32,7 @@ public class MapEditorTests {
 			int upper = map.GetHex(2, 1).GetLocationByTypeAndLevel(Location.TYPE_CENTER, 1).id, open = map.GetHex(5, 4).GetLocation().id;
 			Assert.Contains("hasLOS True hindrance 0", play.Run("TestLOS " + ground + " " + open));
 			Assert.Contains("hasLOS True", play.Run("TestLOS " + ground + " " + below)); // same building, same level
-			Assert.Contains("hasLOS False", play.Run("TestLOS " + ground + " " + ground)); // a location to itself
+			Assert.Contains("hasLOS True", play.Run("TestLOS " + ground + " " + ground)); // a location to itself
 			Assert.Contains("hasLOS False", play.Run("TestLOS " + ground + " " + upper)); // same building, other level
 			Assert.Contains("hasLOS False", play.Run("TestLOS " + below + " " + upper)); // same hex, no stairwell
 			play.Run("SelectHex 2 1", "SelectLocationAdd " + upper, "AddStairwell", "ClearLOS");

@@ -111,7 +111,7 @@ public class LineOfSight
 
         if(distance == 0) {
             // in the same hex but not to itself !!!
-            if(!from.IsADJACENT(to)) {
+            if(from != to && !from.IsADJACENT(to)) {
                 hasLOS = false;
                 obstaclePoint = fromWorldPos;
             }

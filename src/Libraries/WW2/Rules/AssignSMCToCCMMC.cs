@@ -137,6 +137,7 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
 					ccA.AssignToGroup(ccA.defenderUnitsToRows[m.id], s, ccA.defenderUnits, ccA.defenderGroupsOfDefender, ccA.defenderUnitsToRows);
 				}
 			}
+			ccA.CalculateOdds();
 			vM.Log("Assigned SMC to MMC");
 			vM.Display("RefreshCCView", ccA.location);
 			phase.Test_UI(ww2t.guiActor);

@@ -119,6 +119,7 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule
             {
                 ccA.defenderGroupsOfDefender[rowIx].isAttacking = !ccA.defenderGroupsOfDefender[rowIx].isAttacking;
             }
+            ccA.CalculateOdds();
 
             ww2t.vM.Display("RefreshCCView", ccA.location);
             ww2t.vM.Log("Switched Close Combat Attack Mode");

@@ -273,7 +273,7 @@ public class PlaceDCRule : AbstractPhaseRule
             conceal.RequestRevealEvent(movingStack.GetUnits(), actor, ww2t.scenario.GetOtherSide(actor));
 
             ww2t.scenario.QueueEvent(new WW2TResidualFirepowerEvent(WW2TEvent.NON_BLOCKING, ww2t.scenario.attacker, this.location));
-            ww2t.scenario.QueueEvent(new WW2TMFExpenditureInMovementPhaseEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker, "Place DC (MF spent)", this.placingInfantry.location, this.location, this.mfCost));
+            ww2t.scenario.QueueEvent(new WW2TMFExpenditureInMovementPhaseEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker, "Place DC (MF spent)", this.placingInfantry.location, this.placingInfantry.location, this.mfCost));
 
             this.phase.Test_UI(ww2t.guiActor);
         }
