@@ -10,6 +10,8 @@ using System.Xml.Serialization;
 [XmlInclude(typeof(WW2TSniperEvent))]
 [XmlInclude(typeof(WW2TSetupSniperEvent))]
 [XmlInclude(typeof(WW2TSetupUnitsEvent))]
+[XmlInclude(typeof(WW2TFieldPromotionEvent)), XmlInclude(typeof(WW2TAbandonSWEvent)), XmlInclude(typeof(WW2TLLTCEvent)), XmlInclude(typeof(WW2TLLMCEvent))]
+[XmlInclude(typeof(WW2TRevealUnitEvent)), XmlInclude(typeof(WW2TRoutEvent)), XmlInclude(typeof(WW2TSetSWCoveredArcEvent))]
 public class WW2TEvent : AbstractFact {
 	public static bool BLOCKING = true;
 	public static bool NON_BLOCKING = false;

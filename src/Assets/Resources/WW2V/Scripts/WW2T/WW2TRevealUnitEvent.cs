@@ -11,6 +11,7 @@ public class WW2TRevealUnitEvent : WW2TEvent
 
     [XmlIgnore]
     public List<Unit> revealableUnits;
+    [XmlIgnore]
     public Unit unitToUnconceal;
 
     private DontRevealUnitRule dontRevealUnitRule;

@@ -13,7 +13,7 @@ public class WW2TSetSWCoveredArcEvent : WW2TEvent
     private TurnCARule turnCARule;
     private CommitCARule commitCARule;
     private bool haveRulesBeenAdded;
-    private string settingCAActor;
+    public string settingCAActor;
 
     public WW2TSetSWCoveredArcEvent()
     {
