@@ -3,7 +3,7 @@
 // standard input a line at a time:
 //   click <label>   clicks the active, interactable button with that label
 //   buttons         prints the labels of the active buttons
-//   quit            ends the program (so does the end of input)
+//   quit            ends the program (so do the end of input and the game's Exit Game)
 //   anything else   is typed into the console's input field and submitted, as a user does
 // Arguments: an optional data folder; --webservice also starts the web service's stand-in server.
 // The LAN broadcast goes to this machine unless WW2T_BROADCAST_ADDRESS says otherwise.
@@ -19,11 +19,11 @@ public static class Host {
 
 	public static void Main(string[] args) {
 		if (args.Contains("--webservice")) {
-			new WebServiceServer().Start(new Uri(WebService.DEFAULT_URL).Port);
+			new WebServiceServer().Start(new Uri(Environment.GetEnvironmentVariable("WW2T_WEBSERVICE_URL") ?? WebService.DEFAULT_URL).Port);
 		}
 		Start(args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine(AppContext.BaseDirectory, "Data"));
 		string line;
-		while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
+		while (!Engine.quitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit") {
 			Console.WriteLine("> " + line);
 			Run(line.Trim());
 		}
@@ -73,8 +73,11 @@ public static class Host {
 	// would have held by its name.
 	private static string Label(Button b) {
 		string text = b.GetComponentInChildren<Text>().text;
+		if (!string.IsNullOrEmpty(text)) {
+			return text;
+		}
 		string item = (string)typeof(ButtonEventHandler).GetField("item", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b.GetComponent<ButtonEventHandler>());
-		return !string.IsNullOrEmpty(text) ? text : item ?? b.gameObject.name;
+		return item ?? b.gameObject.name;
 	}
 
 	// StandardOutputView. The console's log lines, printed.

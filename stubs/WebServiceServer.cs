@@ -47,7 +47,13 @@ public class WebServiceServer {
 			} catch (Exception) {
 				return; // stopped
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(Answer(context.Request)));
+			object answer;
+			try {
+				answer = Answer(context.Request);
+			} catch (Exception e) {
+				answer = Error(e.Message);
+			}
+			byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(answer));
 			context.Response.ContentType = "application/json";
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);

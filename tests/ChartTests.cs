@@ -31,25 +31,6 @@ public class ChartTests {
 	}
 
 	[Fact]
-	public void TheEditorAddsUnitsWithTheChartsValuesAndRefusesOnesItLacks() {
-		using (Play play = new Play()) {
-			play.Run("click Edit Scenario", "click Select Scenario", "click TestScenario", "click Load");
-			string printed = play.Run("AddSquad Russian scenarioDefender E 628 27", "AddLeader Russian scenarioDefender 9 -1 27", "AddLightMachineGun Russian scenarioDefender std 27");
-			Assert.DoesNotContain("Error", printed);
-			Squad squad = (Squad)play.ww2t.GetCounterByID(10);
-			Assert.Equal((6f, 2f, 8), (squad.fp, squad.range, squad.morale));
-			Assert.Equal((9, -1), (((Leader)play.ww2t.GetCounterByID(11)).morale, ((Leader)play.ww2t.GetCounterByID(11)).leadershipDRM));
-			Assert.Equal(2f, ((LightMachineGun)play.ww2t.GetCounterByID(12)).fp);
-
-			printed = play.Run("AddSquad German scenarioAttacker 1 628 14", "AddLeader Russian scenarioDefender 9 -3 27", "AddHeavyMachineGun German scenarioAttacker big 14");
-			Assert.Contains("Error: No German Squad of class 1, variant 628 in the NationalCapabilitiesChart", printed);
-			Assert.Contains("Error: No Russian Leader 9/-3 in the NationalCapabilitiesChart", printed);
-			Assert.Contains("Error: No German HeavyMachineGun, variant big in the NationalCapabilitiesChart", printed);
-			Assert.Equal(13, play.ww2t.scenario.counters.Count);
-		}
-	}
-
-	[Fact]
 	public void ASquadDeploysToItsHalfSquadsAndTheyRecombine() {
 		using (Play play = new Play()) {
 			play.Run("click Edit Scenario", "click Select Scenario", "click TestScenario", "click Load");

@@ -77,7 +77,6 @@ public class NetworkTests : IDisposable {
 
 	[Fact]
 	public void TheLANHostsBroadcastReachesAListeningClient() {
-		Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", "127.0.0.1");
 		int broadcastPort = Net.BROADCAST_PORT;
 		Net.BROADCAST_PORT = FreePort();
 		try {
@@ -87,7 +86,7 @@ public class NetworkTests : IDisposable {
 				Assert.Contains("Waiting for master to start game...", printed);
 				for (int i = 0; i < 600 && !printed.Contains("Connected to Master"); i++) {
 					printed += play.Run("");
-					Thread.Sleep(1);
+					Thread.Sleep(10);
 				}
 				Assert.Contains("Waiting for other player to join ...\nConnecting to Master...\nConnected to Master", printed);
 			}

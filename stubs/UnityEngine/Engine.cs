@@ -36,8 +36,6 @@ namespace UnityEngine {
 		public static void Step() {
 			Time.frameCount++;
 			Time.time = (float)(Time.frameCount * (double)FrameTime);
-			Time.deltaTime = FrameTime;
-			Input.NextFrame();
 
 			behaviours.RemoveAll(b => b.destroyed);
 			objects.RemoveAll(g => g.destroyed);
@@ -94,8 +92,6 @@ namespace UnityEngine {
 			timers.Clear();
 			Time.frameCount = 0;
 			Time.time = 0f;
-			Time.deltaTime = 0f;
-			Input.Clear();
 			PlayerPrefs.DeleteAll();
 			EventSystem.current = null;
 			quitRequested = false;
@@ -219,7 +215,6 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 

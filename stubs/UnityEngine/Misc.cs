@@ -1,6 +1,6 @@
 // Stand-in for Unity's API (UnityEngine: Application, Debug, PlayerPrefs, Random, Screen, Input, TextAsset
 // and the enums RuntimePlatform, SystemLanguage, KeyCode, FontStyle). Not Unity: only what the game's
-// scripts use. Input reports no keys and no pointer unless the host presses a key with Input.SetKeyDown.
+// scripts use. Input reports no keys and no pointer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,33 +135,12 @@ namespace UnityEngine {
 		public static int height { get { return 1080; } }
 	}
 
-	// Input. No keys and no pointer, unless the host presses a key: Input.SetKeyDown(key) makes the key
-	// down (and held) during the next frame, and up during the one after.
+	// Input. No keys and no pointer: there is no keyboard or mouse behind this stand-in.
 	public static class Input {
-		private static HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-		private static HashSet<KeyCode> down = new HashSet<KeyCode>();
-		private static HashSet<KeyCode> up = new HashSet<KeyCode>();
-
-		public static void SetKeyDown(KeyCode key) {
-			pressed.Add(key);
-		}
-
-		internal static void NextFrame() {
-			up = down;
-			down = pressed;
-			pressed = new HashSet<KeyCode>();
-		}
-
-		internal static void Clear() {
-			pressed.Clear();
-			down.Clear();
-			up.Clear();
-		}
-
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool anyKey { get { return down.Count > 0; } }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool anyKey { get { return false; } }
 
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }

@@ -5,7 +5,7 @@ public class Loader : MonoBehaviour {
 
   void Start() {
     Game game = GameObject.Find("/Game(Clone)").GetComponent<Game>();
-    // the prefab's art is missing: blank placeholders
+    // the prefab's art is missing: its arrays hold no prefabs (Instantiate(null) gives an empty object)
     game.spriteMaterials = new Material[5];
     game.audioClips = new AudioClip[3];
     game.terrainColliderSpriteBuildingWoodPrefabs = game.terrainColliderSpriteBuildingStonePrefabs = game.terrainColliderSpriteGrainPrefabs =
