@@ -383,7 +383,7 @@ public class Hex: AbstractFact
 
 	public void RemoveLocation(Location l)
 	{
-		if (l.type == Location.TYPE_CENTER
+		if (l.type == Location.TYPE_CENTER && l.level == Location.LEVEL_GROUND
 			&& ContainsLocation(Location.TYPE_EXTERNAL))
 		{
 			locations.Remove(l);
@@ -405,8 +405,8 @@ public class Hex: AbstractFact
 				AddLocationType(lbase);
 			}
 		}
-		else if (l.type == Location.TYPE_EXTERNAL
-			&& ContainsLocation(Location.TYPE_EXTERNAL))
+		else if ((l.type == Location.TYPE_EXTERNAL
+			&& ContainsLocation(Location.TYPE_EXTERNAL)) || l.level != Location.LEVEL_GROUND)
 		{
 			locations.Remove(l);
 			RemoveLocationType(l);

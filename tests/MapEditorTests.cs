@@ -6,7 +6,7 @@ public class MapEditorTests {
 	[Fact]
 	public void AMapBuiltWithTheEditorSavesAndLoadsBackEqual() {
 		using (Play play = new Play()) {
-			string printed = play.Run("click Edit Map", "NewMap 6 5", "SelectHex 1 1", "AddWood 0 0", "SelectHex 2 1", "AddGrain 0 0",
+			string printed = play.Run("click Edit Map", "NewMap 6 5", "SelectHex 1 1", "SelectSourceHex 1 1", "click Add Wood", "SelectHex 2 1", "AddGrain 0 0",
 				"SelectHex 3 1", "SelectSourceHex 3 1", "click Add Road", "SelectHex 5 2", "click Add Building",
 				"SelectHex 4 3", "AddStoneBuilding 1 0 0 1", "SelectHex 4 3", "AddLocation center 1 1");
 			int upper = play.ww2t.map.GetHex(4, 3).GetLocationByTypeAndLevel(Location.TYPE_CENTER, 1).id;
@@ -19,6 +19,47 @@ public class MapEditorTests {
 				new[] { map.GetHex(1, 1), map.GetHex(2, 1), map.GetHex(3, 1), map.GetHex(5, 2), map.GetHex(4, 3) }.Select(h => h.GetTerrain().GetType().Name));
 			Assert.True(((Building)map.GetHex(4, 3).GetTerrain()).HasStairwell(map.GetHex(4, 3).GetLocation(), map.GetLocationByID(upper)));
 			Assert.Equal(1.5f, map.GetHex(2, 3).GetLocation().height);
+		}
+	}
+
+	// Removing a building's upper location leaves its ground location as it was, saved and loaded back.
+	[Fact]
+	public void RemovingAnUpperLocationLeavesTheGroundOne() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Map", "NewMap 6 5", "SelectHex 4 3", "AddStoneBuilding 1 0 0 1", "SelectHex 4 3", "AddLocation center 1 1");
+			Hex hex = play.ww2t.map.GetHex(4, 3);
+			int ground = hex.GetLocation().id, upper = hex.GetLocationByTypeAndLevel(Location.TYPE_CENTER, 1).id;
+			string printed = play.Run("SelectHex 4 3", "SelectLocation " + upper, "RemoveLocation", "SaveMapAs Removed", "CloseMap", "LoadMap Removed");
+			Assert.DoesNotContain("Error", printed);
+			hex = play.ww2t.map.GetHex(4, 3);
+			Assert.Equal(new[] { ground }, hex.locations.Where(l => l.type == Location.TYPE_CENTER).Select(l => l.id));
+			Assert.IsType<StoneBuilding>(hex.GetTerrain());
+		}
+	}
+
+	// A hex's only terrain is not removed: the hex refuses, the map keeps it and loads back.
+	[Fact]
+	public void TheOnlyTerrainOfAHexStaysOnTheMap() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Map", "NewMap 6 5");
+			string printed = play.Run("SelectHex 1 1", "SelectLocation " + play.ww2t.map.GetHex(1, 1).GetLocation().id, "RemoveTerrain",
+				"SaveMapAs X1", "CloseMap", "LoadMap X1");
+			Assert.Contains("Cannot remove Center location", printed);
+			Assert.DoesNotContain("Error", printed);
+			Assert.IsType<OpenGround>(play.ww2t.map.GetHex(1, 1).GetTerrain());
+		}
+	}
+
+	// A rotated wood's hex sides are those of a wood added at that rotation, saved and loaded back.
+	[Fact]
+	public void RotatedTerrainTurnsItsHexSides() {
+		using (Play play = new Play()) {
+			string printed = play.Run("click Edit Map", "NewMap 6 5", "SelectHex 2 2", "AddWood 0 0", "SelectHex 2 2", "RotateTerrain 120",
+				"SelectHex 3 2", "AddWood 0 120", "SaveMapAs R1", "CloseMap", "LoadMap R1");
+			Assert.DoesNotContain("Error", printed);
+			Map map = play.ww2t.map;
+			Assert.Equal(new[] { Map.GetDirectionOfRotation(60) }, map.GetHex(2, 2).hexSides.Where(hs => hs.terrain is Wood).Select(hs => hs.direction));
+			Assert.Equal(map.GetHex(3, 2).hexSides.Select(hs => hs.terrain is Wood), map.GetHex(2, 2).hexSides.Select(hs => hs.terrain is Wood));
 		}
 	}
 

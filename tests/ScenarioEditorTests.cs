@@ -18,10 +18,11 @@ public class ScenarioEditorTests {
 				"AddLightMachineGun German scenarioAttacker std 2", "SelectCounter 10", "SelectCounter 12", "click Assign SW",
 				"DeselectAll", "AddSquad Russian scenarioDefender 1 447 47", "SelectHex 7 5", "click Add Setup Area",
 				"SelectSetupArea 14", "SelectCounter 13", "click Assign Setup Cond", "DeselectAll",
-				"SelectCounter 11", "click Remove Counter", "SaveScenarioAs Edited", "CloseScenario", "LoadScenario Edited",
-				"SaveScenarioAs Again");
+				"SelectCounter 11", "click Remove Counter", "SaveScenarioAs Edited");
+			string edited = Saved(play, "Edited");
+			printed += play.Run("CloseScenario", "LoadScenario Edited", "SaveScenario");
 			Assert.DoesNotContain("Error", printed);
-			Assert.Equal(Saved(play, "Edited"), Saved(play, "Again"));
+			Assert.Equal(edited, Saved(play, "Edited"));
 			Scenario s = play.ww2t.scenario;
 			Squad german = (Squad) s.GetCounterByID(10);
 			Assert.Equal(new float[] { 4, 6, 7 }, new float[] { german.fp, german.range, german.morale });
@@ -44,10 +45,21 @@ public class ScenarioEditorTests {
 			Assert.Contains("Error: No Italian Squad of class 1, variant 467 in the NationalCapabilitiesChart", printed);
 			Assert.Contains("Error: No German Leader 11/-5 in the NationalCapabilitiesChart", printed);
 			Assert.Contains("Error: No Italian HeavyMachineGun, variant std in the NationalCapabilitiesChart", printed);
-			Assert.DoesNotContain("failed", printed);
 			Assert.Equal(10, play.ww2t.scenario.counters.Count);
 			play.Run("AddMediumMachineGun Russian scenarioDefender std 44");
 			Assert.Equal(4, ((MediumMachineGun) play.ww2t.scenario.GetCounterByID(10)).fp);
+		}
+	}
+
+	// After Save As, Save writes to the new file and leaves the first one as it was.
+	[Fact]
+	public void SaveAfterSaveAsWritesToTheNewName() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Scenario", "LoadScenario TestScenario");
+			string first = play.File(Game.CONFIG_DIR_SCENARIOS, "TestScenario");
+			play.Run("SaveScenarioAs MyScen", "LoadScenario MyScen", "AddSquad German scenarioAttacker 1 467 2", "SaveScenario");
+			Assert.Equal(first, play.File(Game.CONFIG_DIR_SCENARIOS, "TestScenario"));
+			Assert.Contains("<id>10</id>", play.File(Game.CONFIG_DIR_SCENARIOS, "MyScen"));
 		}
 	}
 

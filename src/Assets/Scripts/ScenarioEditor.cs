@@ -51,6 +51,7 @@ public class ScenarioEditor : AbstractFact {
 	
 	public void Command_SaveScenarioAs(string actor, string filename) {
 		string md5 = string.Empty;
+		ww2t.scenario.name = filename;
 		Scenario.SaveScenario(ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], filename, vM, ref md5);
 	}
 	
@@ -114,9 +115,9 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			MMCCapability mmcc = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality_, clazz_, type, variant_);
 			Infantry mmc = null;
-			if (mmcc != null && type == typeof(Squad).ToString()) {
+			if (type == typeof(Squad).ToString()) {
 				mmc = new Squad(nationality_, owner_, mmcc, locationID);
-			} else if (mmcc != null && type  == typeof(HalfSquad).ToString()) {
+			} else if (type  == typeof(HalfSquad).ToString()) {
 				mmc = new HalfSquad(nationality_, owner_, mmcc, locationID);
 			}
 			if (mmc != null) {
@@ -143,7 +144,7 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			SMCCapability smcc = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality_, type, morale_, leadershipDRM_);
 			SMC smc = null;
-			if (smcc != null && type == typeof(Leader).ToString()) {
+			if (type == typeof(Leader).ToString()) {
 				smc = new Leader(nationality_, owner_, smcc, locationID);
 			} 
 			if (smc != null) {
@@ -166,15 +167,15 @@ public class ScenarioEditor : AbstractFact {
 		if (loc != null) {
 			SWCapability swc = ww2t.nationalCapabilitiesChart.GetSWCapability(nationality_, type, variant_);
 			SupportWeapon sw = null;
-			if (swc != null && type == typeof(LightMachineGun).ToString()) {
+			if (type == typeof(LightMachineGun).ToString()) {
 				sw = new LightMachineGun(nationality_, owner_, swc, locationID);
-			} else if (swc != null && type == typeof(MediumMachineGun).ToString()) {
+			} else if (type == typeof(MediumMachineGun).ToString()) {
 				sw = new MediumMachineGun(nationality_, owner_, swc, locationID);
-			} else if (swc != null && type == typeof(HeavyMachineGun).ToString()) {
+			} else if (type == typeof(HeavyMachineGun).ToString()) {
 				sw = new HeavyMachineGun(nationality_, owner_, swc, locationID);
-			} else if (swc != null && type == typeof(Flamethrower).ToString()) {
+			} else if (type == typeof(Flamethrower).ToString()) {
 				sw = new Flamethrower(nationality_, owner_, swc, locationID);
-			} else if (swc != null && type == typeof(DemolitionCharge).ToString()) {
+			} else if (type == typeof(DemolitionCharge).ToString()) {
 				sw =  new DemolitionCharge(nationality_, owner_, swc, locationID);
 			}
 			if (sw != null) {

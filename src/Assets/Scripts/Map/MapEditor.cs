@@ -360,8 +360,12 @@ public class MapEditor : AbstractFact
     {
         if (ww2t.selection.GetAttackerHex() != null && ww2t.selection.GetLocations(actor).Count > 0)
         {
-            ww2t.map.RemoveTerrain(ww2t.selection.GetLocations(actor)[0].terrain.terrainID);
-            ww2t.selection.GetLocations(actor)[0].terrain.RemoveFromHex(ww2t);
+            Location l = ww2t.selection.GetLocations(actor)[0];
+            l.terrain.RemoveFromHex(ww2t);
+            if (!l.hex.locations.Contains(l))
+            {
+                ww2t.map.RemoveTerrain(l.terrain.terrainID);
+            }
             ww2t.inspection.Refresh();
             ww2t.selection.DeselectAllLocations(actor);
         }
@@ -378,6 +382,7 @@ public class MapEditor : AbstractFact
             {
                 terrain.rotation = terrain.rotation - 360;
             }
+            RefreshRotatedHexSides(l.hex);
             l.Refresh();
         }
     }
@@ -390,8 +395,24 @@ public class MapEditor : AbstractFact
             Location l = ww2t.selection.GetLocations(actor)[0];
             Terrain2D terrain = l.terrain;
             terrain.rotation = rotation;
+            RefreshRotatedHexSides(l.hex);
             l.Refresh();
         }
+    }
+
+    // the sides a rotated terrain held go back to the hex's ground before they are set anew
+    private void RefreshRotatedHexSides(Hex h)
+    {
+        if (h.ContainsLocation(Location.TYPE_EXTERNAL))
+        {
+            Terrain2D ground = h.GetTerrain(h.ContainsLocation(Location.TYPE_BASE) ? Location.TYPE_BASE : Location.TYPE_EXTERNAL);
+            foreach (HexSide hs in h.hexSides)
+            {
+                hs.terrain = ground;
+                hs.terrainID = ground.terrainID;
+            }
+        }
+        h.RefreshHexSides();
     }
 
     public void Command_RemoveHexColumn(string actor, string colToRemove_) {

@@ -522,6 +522,9 @@ public class ToolBarInput : MonoBehaviour, InputInterface
             case "Add Road":
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRoad", new object[] { Road.TYPE_DIRT, "0", "0" });
                 break;
+            case "Add Wood":
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWood", new object[] { "0", "0" });
+                break;
             case "Add Building":
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWoodenBuilding", new object[] { "1", "0", "0", "1" });
                 break;
