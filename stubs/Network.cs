@@ -3,7 +3,8 @@
 // UnityNetSync.cs and UDPBroadcast.cs use it. Not a network: there is no peer, and no second player ever
 // arrives. Calls succeed, and the messages the service would send to this player's scripts are sent one frame
 // later, as Unity sends them: to every script in the scene that declares the method (they are private).
-// - InitializeServer -> OnServerInitialized(). No client ever connects, so there is no OnPlayerConnected.
+// - InitializeServer -> OnServerInitialized(). No client ever connects by itself; PlayerConnects (not a Unity
+//   API, for tests) makes one connect to this server: OnPlayerConnected(player).
 // - Connect -> OnConnectedToServer(): the master at that address takes the connection, but nothing ever
 //   comes from it (it never instantiates its UnityNetSync here).
 // - Disconnect, when connected -> OnDisconnectedFromServer(NetworkDisconnection.Disconnected).
@@ -78,6 +79,16 @@ namespace UnityEngine {
 				NetworkService.SendToAll("OnConnectedToServer");
 			});
 			return NetworkConnectionError.NoError;
+		}
+
+		// PlayerConnects. Not a Unity API: a client at that address connects to this server, and the scene's scripts
+		// get OnPlayerConnected(player) on the next frame, as the service sends it.
+		public static void PlayerConnects(string IP) {
+			NetworkPlayer client = new NetworkPlayer(IP);
+			NetworkService.Later(() => {
+				connections = new NetworkPlayer[] { client };
+				NetworkService.SendToAll("OnPlayerConnected", client);
+			});
 		}
 
 		public static void Disconnect() {

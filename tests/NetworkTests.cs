@@ -95,6 +95,29 @@ public class NetworkTests : IDisposable {
 		}
 	}
 
+	// A client connecting to the LAN host: the host makes its UnityNetSync from the prefab and sets up the match.
+	[Fact]
+	public void AClientConnectingToTheLANHostStartsTheMatchThere() {
+		using (Play play = new Play()) {
+			play.Run("click Play Match", "click LAN (Host)", "click TestMatch", "click Load", "");
+			UnityEngine.Network.PlayerConnects("127.0.0.2");
+			string printed = play.Run("");
+			Assert.Contains("Other player connected, setting up scenario ...", printed);
+			Assert.IsType<UnityNetSync>(play.ww2t.game.net.netSync);
+			Assert.Equal(WW2TMode.Scenario, play.ww2t.ww2tmode);
+			Assert.Equal("TestMatch", play.ww2t.match.name);
+		}
+	}
+
+	// A LAN client that exits play stops listening for the host's broadcast.
+	[Fact]
+	public void ALANClientStopsListeningAtExitPlay() {
+		using (Play play = new Play()) {
+			Assert.Contains("Network stopped", play.Run("click Play Match", "click LAN (Client)", "click Exit Play"));
+			new UdpClient(Net.BROADCAST_PORT).Close();
+		}
+	}
+
 	[Fact]
 	public void ACommandLineFromTheNetworkRunsAsTheOtherPlayers() {
 		string line;

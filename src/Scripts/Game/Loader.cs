@@ -10,6 +10,15 @@ public class Loader : MonoBehaviour {
     game.audioClips = new AudioClip[3];
     game.terrainColliderSpriteBuildingWoodPrefabs = game.terrainColliderSpriteBuildingStonePrefabs = game.terrainColliderSpriteGrainPrefabs =
       game.terrainColliderSpriteWoodPrefabs = game.terrainColliderSpriteTerrainPrefabs = new GameObject[37];
+    // the prefab that Net hands to Network.Instantiate: a NetworkView and the UnityNetSync script; an asset is not in the
+    // scene, so it waits under an inactive object, and only its copies run
+    GameObject prefabs = new GameObject("Prefabs");
+    prefabs.SetActive(false);
+    GameObject unityNetSync = new GameObject("UnityNetSync");
+    unityNetSync.transform.parent = prefabs.transform;
+    unityNetSync.AddComponent<NetworkView>();
+    unityNetSync.AddComponent<UnityNetSync>();
+    game.GetComponent<Net>().unityNetSyncPrefab = unityNetSync;
     game.Initialize(GameMode.None);
   }
 }
