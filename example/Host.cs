@@ -1,7 +1,7 @@
 // The host program. It does Unity's part for the game's scripts and no more: it sets the data folder,
 // creates the scene's loader, runs frames, prints the console's log lines on standard output, and reads
 // standard input a line at a time:
-//   click <label>   clicks the active, interactable button with that label
+//   click <label>   hovers over the active button with that label, then clicks it if it is interactable
 //   buttons         prints the labels of the active buttons
 //   quit            ends the program (so do the end of input and the game's Exit Game)
 //   anything else   is typed into the console's input field and submitted, as a user does
@@ -12,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Host {
@@ -47,12 +48,7 @@ public static class Host {
 	// Run. One line of input, then frames until a log that is read has been read.
 	public static void Run(string line) {
 		if (line.StartsWith("click ")) {
-			Button button = Buttons().FirstOrDefault(b => b.interactable && Label(b) == line.Substring(6).Trim());
-			if (button != null) {
-				button.onClick.Invoke();
-			} else {
-				Console.WriteLine("No active button: " + line.Substring(6).Trim());
-			}
+			Click(line.Substring(6).Trim());
 		} else if (line == "buttons") {
 			Console.WriteLine("Buttons: " + string.Join(" | ", Buttons().Select(b => Label(b) + (b.interactable ? "" : " (disabled)"))));
 		} else if (line != string.Empty) {
@@ -63,6 +59,27 @@ public static class Host {
 		do {
 			Engine.Step();
 		} while (game.ww2t.isLogReadFromDisk);
+	}
+
+	// Click. As a mouse does: the pointer enters the button with that label (without its surrounding spaces), which
+	// may refresh its state, clicks it if it can be clicked, and leaves.
+	private static void Click(string label) {
+		Button button = Buttons().Where(b => Label(b).Trim() == label).OrderBy(b => !b.interactable).FirstOrDefault();
+		if (button == null) {
+			Console.WriteLine("No active button: " + label);
+			return;
+		}
+		foreach (IPointerEnterHandler handler in button.GetComponents<IPointerEnterHandler>()) {
+			handler.OnPointerEnter(new PointerEventData());
+		}
+		if (button.interactable) {
+			button.onClick.Invoke();
+		} else {
+			Console.WriteLine("No active button: " + label);
+		}
+		foreach (IPointerExitHandler handler in button.GetComponents<IPointerExitHandler>()) {
+			handler.OnPointerExit(new PointerEventData());
+		}
 	}
 
 	private static Button[] Buttons() {

@@ -69,6 +69,27 @@ public class InputTests {
 		}
 	}
 
+	// Starting a log refreshes the game bar: its Stop Log can be clicked at once.
+	[Fact]
+	public void ALogJustStartedIsStoppedFromTheGameBar() {
+		using (Play play = new Play()) {
+			play.Run(hotseat);
+			Assert.Contains("Stopped writing to log file...", play.Run("WriteLogFile mylog", "click Stop Log"));
+			Assert.False(play.ww2t.isLogWrittenToDisk);
+		}
+	}
+
+	// The online dialogs' Cancel (labels that differ only in trailing spaces) closes the open one.
+	[Fact]
+	public void CancelClosesTheOpenOnlineDialog() {
+		using (Play play = new Play()) {
+			play.Run("click Play Match", "click Online", "click Register New User");
+			Assert.Contains("Login", play.Run("click Cancel", "buttons"));
+			Assert.Contains("| Hotseat", play.Run("click Cancel", "buttons"));
+			Assert.False(play.game.vM.webService.activeSelf);
+		}
+	}
+
 	[Fact]
 	public void TheInspectorsSelectWhatIsClicked() {
 		using (Play play = new Play()) {

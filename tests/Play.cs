@@ -14,10 +14,12 @@ public class Play : IDisposable {
 
 	public Play(int seed = 1) {
 		dataPath = Path.Combine(Path.GetTempPath(), "ww2t-test-" + Guid.NewGuid().ToString("N"));
-		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data"), "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(dataPath, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "Data"), f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			System.IO.File.Copy(f, to);
+		string data = Path.Combine(AppContext.BaseDirectory, "Data");
+		foreach (string d in Directory.GetDirectories(data, "*", SearchOption.AllDirectories)) {
+			Directory.CreateDirectory(Path.Combine(dataPath, Path.GetRelativePath(data, d)));
+		}
+		foreach (string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories)) {
+			System.IO.File.Copy(f, Path.Combine(dataPath, Path.GetRelativePath(data, f)));
 		}
 		Console.SetOut(output);
 		Engine.Reset();

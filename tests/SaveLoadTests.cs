@@ -92,7 +92,7 @@ public class SaveLoadTests {
 		using (Play play = new Play()) {
 			play.Run(Play.SET_UP.Take(4).ToArray());
 			Assert.Contains("Error: Wrong number of parameters for SaveMatchAs", play.Run("SaveMatchAs"));
-			Assert.Equal(new[] { ".gitkeep", "TestMatch" }, Directory.GetFiles(Game.CONFIG[Game.CONFIG_DIR_MATCHES]).Select(Path.GetFileName).OrderBy(f => f));
+			Assert.Equal(new[] { "TestMatch" }, Directory.GetFiles(Game.CONFIG[Game.CONFIG_DIR_MATCHES]).Select(Path.GetFileName).OrderBy(f => f));
 			Assert.Contains("Error: Log file not found: nosuch", play.Run("ReadLogFile nosuch"));
 			Assert.False(play.ww2t.isLogReadFromDisk);
 			Assert.Contains("Error: No log file is currently written", play.Run("StopLogFile"));

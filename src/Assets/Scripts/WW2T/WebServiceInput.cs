@@ -95,7 +95,7 @@ public class WebServiceInput : MonoBehaviour, InputInterface {
 				iM.ww2t.game.vM.webService.SetActive(false);
 			break;
 			case "Cancel  ":
-				iM.ww2t.game.vM.Display("EnableWebServiceMenu", null);
+				iM.ww2t.game.vM.Display("EnableWebServiceLoginMenu", null);
 			break;
 			case "Login":
 				Login();

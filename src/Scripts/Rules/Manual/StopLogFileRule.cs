@@ -49,6 +49,7 @@ public class StopLogFileRule : AbstractRule
         {
             ww2t.vM.Log("Stopped writing to log file...");
             ww2t.StopLogFile(actor);
+            ww2t.scenarioPlayer.Test();
         }
         else
         {

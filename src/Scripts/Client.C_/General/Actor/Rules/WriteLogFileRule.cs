@@ -41,6 +41,7 @@ public class WriteLogFileRule : AbstractRule {
 		if (d) {
 			vM.Log ("Writing log file...");
 			ww2t.StartLogFile (logFileName);
+			ww2t.scenarioPlayer.Test ();
 		} else {
 			vM.Log (tooltip, Game.LOG_TYPE_ERROR);
 		}
