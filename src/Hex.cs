@@ -425,6 +425,16 @@ public class Hex: AbstractFact
 
 	public void RefreshHexSides()
 	{
+		// the sides go back to the hex's ground first, so that none keeps a terrain since rotated or removed
+		if (ContainsLocation(Location.TYPE_EXTERNAL))
+		{
+			Terrain2D ground = GetTerrain(ContainsLocation(Location.TYPE_BASE) ? Location.TYPE_BASE : Location.TYPE_EXTERNAL);
+			foreach (HexSide hs in hexSides)
+			{
+				hs.terrain = ground;
+				hs.terrainID = ground.terrainID;
+			}
+		}
 		if (GetTerrain().Is(typeof(OpenGround)))
 		{
 			OpenGround og = (OpenGround)GetTerrain();

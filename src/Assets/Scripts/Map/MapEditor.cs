@@ -382,7 +382,7 @@ public class MapEditor : AbstractFact
             {
                 terrain.rotation = terrain.rotation - 360;
             }
-            RefreshRotatedHexSides(l.hex);
+            l.hex.RefreshHexSides();
             l.Refresh();
         }
     }
@@ -395,24 +395,9 @@ public class MapEditor : AbstractFact
             Location l = ww2t.selection.GetLocations(actor)[0];
             Terrain2D terrain = l.terrain;
             terrain.rotation = rotation;
-            RefreshRotatedHexSides(l.hex);
+            l.hex.RefreshHexSides();
             l.Refresh();
         }
-    }
-
-    // the sides a rotated terrain held go back to the hex's ground before they are set anew
-    private void RefreshRotatedHexSides(Hex h)
-    {
-        if (h.ContainsLocation(Location.TYPE_EXTERNAL))
-        {
-            Terrain2D ground = h.GetTerrain(h.ContainsLocation(Location.TYPE_BASE) ? Location.TYPE_BASE : Location.TYPE_EXTERNAL);
-            foreach (HexSide hs in h.hexSides)
-            {
-                hs.terrain = ground;
-                hs.terrainID = ground.terrainID;
-            }
-        }
-        h.RefreshHexSides();
     }
 
     public void Command_RemoveHexColumn(string actor, string colToRemove_) {
