@@ -109,9 +109,9 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
 			// assign units and unassign them from same MMC in same group
 			if(actor == ww2t.scenario.attacker && (s.owner == ww2t.scenario.attacker && m.owner == ww2t.scenario.attacker))
 			{
-				if (ccA.mmcToSMC[m].Contains(s))
+				if (ccA.smcToMMC[s] != null)
 				{
-					ccA.mmcToSMC[m].Remove(s);
+					ccA.mmcToSMC[ccA.smcToMMC[s]].Remove(s);
 				}
 				ccA.smcToMMC[s] = m;
 				ccA.smcToKeyPair[s].y = m.id;
@@ -124,9 +124,9 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
 			}
 			else if (actor == ww2t.scenario.defender && (s.owner == ww2t.scenario.defender && m.owner == ww2t.scenario.defender))
 			{
-				if (ccA.mmcToSMC[m].Contains(s))
+				if (ccA.smcToMMC[s] != null)
 				{
-					ccA.mmcToSMC[m].Remove(s);
+					ccA.mmcToSMC[ccA.smcToMMC[s]].Remove(s);
 				}
 				ccA.smcToMMC[s] = m;
 				ccA.smcToKeyPair[s].y = m.id;

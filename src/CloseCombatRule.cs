@@ -404,9 +404,9 @@ public class CloseCombatRule : AbstractPhaseRule {
 						//Weapon elimination check
 						if(attackerDiceRoll.result[0] == 1) {
 							vM.Log("Original colored dr of 1 may result in SW elimination");
-							foreach(Unit killedUnit in unitsToBeKilled) {
-								if(killedUnit.Is(typeof(Infantry))) {
-									Infantry infantryUnit = (Infantry)killedUnit;
+							if(unitsToBeKilled.Contains(defender)) {
+								if(defender.Is(typeof(Infantry))) {
+									Infantry infantryUnit = (Infantry)defender;
 									if(infantryUnit.supportWeapons.Count > 0) {
 										foreach(SupportWeapon supportWeapon in infantryUnit.supportWeapons.ToArray()) {
 											DiceRoll die = ww2t.dice.Roll(1);

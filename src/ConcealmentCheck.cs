@@ -24,10 +24,7 @@ public class ConcealmentCheck
                 // Assaulting units not on open ground do not need further check
                 if (!u.isAssaulting || (u.isAssaulting && u.location.hex.IsOpenGroundForMovement()))
                 {
-                    if (u.isAssaulting)
-                    {
-                        losMustBeUnobstructed = true; // 11.3.3
-                    }
+                    bool unitLOSMustBeUnobstructed = losMustBeUnobstructed || u.isAssaulting; // 11.3.3
 
                     List<Unit> unitsInLOS = new List<Unit>();
                     unitsInLOSOfConcealedEnemyUnits.Add(u, unitsInLOS);
@@ -41,7 +38,7 @@ public class ConcealmentCheck
                             {
                                 if (!limitTo16Hexes || (limitTo16Hexes && u.hex.DistanceFrom(lou.unit.hex) <= 16))
                                 {
-                                    if (!losMustBeUnobstructed || (losMustBeUnobstructed && !lou.isLOSWithHindrance))
+                                    if (!unitLOSMustBeUnobstructed || (unitLOSMustBeUnobstructed && !lou.isLOSWithHindrance))
                                     {
                                         if (!lou.unit.IsConcealed())
                                         {

@@ -91,15 +91,14 @@ public class DropSWRule: AbstractPhaseRule
                                 break;
                             }
                         }
-                        // test none sw selected
-                        if (droppedSupportWeapon == null)
-                        {
-                            tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_A_SW_AND_ITS_POSSESSING_UNIT;
-                            canDo = false;
-                            break;
-                        }
                     }
                 }
+            }
+            // test none sw selected
+            if (canDo && droppedSupportWeapon == null)
+            {
+                tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_A_SW_AND_ITS_POSSESSING_UNIT;
+                canDo = false;
             }
         }
 		return canDo;

@@ -309,7 +309,7 @@ public class RoutRule : AbstractPhaseRule
 							range = sw.GetRange();
 						}
 					}
-					if(range > 0)
+					if(range > 0 && range >= unit.hex.DistanceFrom(spotter.hex) && !spotter.isBroken)
 					{
 						isInLOSOfUnbrokenArmedUnit = true;
 					}
@@ -430,6 +430,16 @@ public class RoutRule : AbstractPhaseRule
 		{
 			List<Location> path = new List<Location>();
 			float mf = GetMFOfShortestPathAndAddToPath(originLocationRout, l, path);
+			if (mf < lowestMF) //Only the targets of the lowest MF stay.
+			{
+				foreach (Location t in targetLocations)
+				{
+					t.hex.isTarget = false;
+					t.hex.RefreshRoutTarget();
+				}
+				targetLocations.Clear();
+				paths.Clear();
+			}
 			if (mf <= lowestMF)
 			{
 				l.hex.isTarget = true;

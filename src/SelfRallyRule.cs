@@ -36,7 +36,7 @@ public class SelfRallyRule : AbstractPhaseRule
 		canDo = base.Test(actor);
 		unitToSelfRally = null;
 		selfRallyDRM = 1;//11.7.5
-		if (canDo && ww2t.selection.GetUnits(actor, actor).Count == 0)
+		if (canDo && ww2t.selection.GetUnits(actor, actor).Count != 1)
 		{
 			tooltip = Tooltip.TOOLTIP_SELF_RALLY_SELECT_ONE;
 			canDo = false;
@@ -158,7 +158,7 @@ public class SelfRallyRule : AbstractPhaseRule
 			if(unitToSelfRally != null)
             {
 				ww2t.scenario.infantriesAttemptedRally.Add(unitToSelfRally.id);
-				if(unitToSelfRally.Is(typeof(MMC)))
+				if(isFieldPromotion)
                 {
 					ww2t.scenario.attackerFieldPromotionMMC = unitToSelfRally.id;
 				}

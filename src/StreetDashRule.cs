@@ -158,8 +158,7 @@ public class DashRule : AbstractPhaseRule {
 			}
 		}
 		if (canDo) {
-			defenderUnits = dashTargetLocation.GetUnits(ww2t.scenario.defender);
-			foreach(Unit unit in defenderUnits) {
+			foreach(Unit unit in dashTargetLocation.GetUnits(ww2t.scenario.defender)) {
 				if (!unit.IsConcealed())	{
 					tooltip = Tooltip.TOOLTIP_DASH_ENEMY_UNITS_IN_LOCATION;
 					canDo = false;

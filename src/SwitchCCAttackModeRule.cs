@@ -74,14 +74,14 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule
                 bool defines_row_ix_ = true;
                 if (actor == ww2t.scenario.attacker)
                 {
-                    if (rowIx >= ccA.attackerGroupsOfAttacker.Count + 1)
+                    if (rowIx >= ccA.attackerGroupsOfAttacker.Count)
                     {
                         defines_row_ix_ = false;
                     }
                 }
                 else if (actor == ww2t.scenario.defender)
                 {
-                    if (rowIx >= ccA.defenderGroupsOfDefender.Count + 1)
+                    if (rowIx >= ccA.defenderGroupsOfDefender.Count)
                     {
                         defines_row_ix_ = false;
                     }

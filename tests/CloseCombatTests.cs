@@ -74,6 +74,7 @@ public class CloseCombatTests {
 			Assert.Contains("Error: Row to be assigned to does not exist", play.Run("AssignUnitToCCGroup 26 5 4"));
 			Assert.Contains("Error: No valid row index or unit ID", play.Run("AssignUnitToCCGroup 26 x 4"));
 			Assert.Contains("Error: Not your units", play.Run("AssignSMCToCCMMC 26 4 7"));
+			Assert.Contains("Error: Row to be assigned to does not exist", play.Run("SwitchCCAttackMode 4 2 center 1"));
 			Assert.Contains("Assigned SMC to MMC", play.Run("AssignSMCToCCMMC 26 4 2"));
 			Assert.Equal(U(play, 2), cc.smcToMMC[(SMC)U(play, 4)]);
 			Assert.Equal(-1, cc.attackerDRMs[0].result); // the leader's leadership
@@ -89,6 +90,26 @@ public class CloseCombatTests {
 			Assert.Contains("FP Ratio 1-1, Kill Number 5", output);
 			Assert.Contains("CC Attacks of German \nGroup #0 originalDR 5 (3,2) \nAgainst Unit #7 +0 DRM = 5 \nPartial kill/CR", output);
 			Assert.Contains("Group # 1 is not attacking", output);
+		}
+	}
+
+	[Fact]
+	public void ALeaderAssignedToAnotherSquadLeavesTheFirstAndAKilledUnitsWeaponIsCheckedOnce() {
+		using (Play play = new Play()) {
+			// the LMG set up with squad 2; squad 3 rallied by leader 4 goes into the close combat too
+			play.Run(Play.SET_UP.Select((l, i) => i == 30 ? "SelectCounter 2" : l).ToArray());
+			play.Run("DeselectAll", "SelectCounter 3", "SelectCounter 4", "Rally");
+			play.Run(TO_CLOSE_COMBAT.SelectMany(l => l == "SelectCounter 2" ? new[] { l, "SelectCounter 3" } : new[] { l }).ToArray());
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			play.Run("DeselectAll", "SelectHex 4 2", "AssignSMCToCCMMC 26 4 2");
+			Assert.Contains("Assigned SMC to MMC", play.Run("AssignSMCToCCMMC 26 4 3"));
+			Assert.Equal(U(play, 3), cc.smcToMMC[(SMC)U(play, 4)]);
+			Assert.Empty(cc.mmcToSMC[(MMC)U(play, 2)]);
+			Assert.Single(cc.mmcToSMC[(MMC)U(play, 3)]);
+			// the Russian's colored 1 kills 2, 3 and 4: the LMG of squad 2 is checked once, not at each later kill
+			string output = play.Run("click Lock Leader", "click Close Combat", "click Switch Player", "DeselectAll", "SelectHex 4 2", "SetRandomSeed 37", "click Close Combat");
+			Assert.Contains("CC Attacks of Russian \nGroup #0 originalDR 2 (1,1)", output);
+			Assert.Single(output.Split('\n'), l => l.Contains("Subsequent dr"));
 		}
 	}
 

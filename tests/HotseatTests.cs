@@ -118,6 +118,26 @@ public class HotseatTests {
 	}
 
 	[Fact]
+	public void ASelfRallyTakesOneUnitAndOnlyAFieldPromotionUsesTheAttackersOne() {
+		using (Play play = new Play()) {
+			play.Run(START);
+			play.Run(SETUP);
+			play.Run(END_SETUP);
+			((Unit)C(play, 4)).Break();
+			Unit squad = (Unit)C(play, 2);
+			squad.Break();
+			squad.canSelfRally = true;
+			Assert.Contains("Error: Select a unit to Self Rally", play.Run("DeselectAll", "SelectCounter 2", "SelectCounter 3", "SelfRally"));
+			Assert.Contains("Self Rally German", play.Run("DeselectAll", "SelectCounter 2", "SelfRally"));
+			Assert.Equal(Counter.NONE, play.ww2t.scenario.attackerFieldPromotionMMC);
+			string output = play.Run("DeselectAll", "SelectCounter 3", "SelfRally");
+			Assert.Contains("Self Rally German", output);
+			Assert.DoesNotContain("Error", output);
+			Assert.Equal(3, play.ww2t.scenario.attackerFieldPromotionMMC);
+		}
+	}
+
+	[Fact]
 	public void TheBarsShowPhaseAndPlayerAndExitPlayReturnsToTheMenu() {
 		using (Play play = new Play()) {
 			play.Run(START);

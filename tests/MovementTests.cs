@@ -51,6 +51,7 @@ public class MovementTests {
 		using (Play play = new Play()) {
 			play.Run(EMPTY_BUILDING);
 			play.Run(TO_MOVEMENT);
+			Assert.Contains("Error: Select a SW and its possessing unit", play.Run("DeselectAll", "SelectCounter 5", "DropSW"));
 			string output = play.Run("DeselectAll", "SelectCounter 4", "SelectCounter 5", "DropSW");
 			Assert.Contains("SW #5 is no longer in possession of Infantry #4", output);
 			output += play.Run("RecoverSW", "PassOtherPlayer");
@@ -85,16 +86,33 @@ public class MovementTests {
 			Unit squad = U(play, 3);
 			Assert.Equal(15, squad.locationID);
 
-			output = play.Run("EndPhase", "click Switch Player", "DeselectAll", "SelectCounter 7", "VoluntaryBreak", "SelectLocation 48", "LowCrawl");
-			Assert.Contains("Low Crawl 4,2 to 5,2 Russian 6 MF", output);
-			Assert.True(U(play, 7).isBroken && U(play, 7).locationID == 48);
-			// squad 3 is still in the open in the Russians' sight: it must rout and can't, so it is eliminated
-			output += play.Run("EndPhase");
+			// squad 3 is still in the open in sight and normal range of Russian squad 7: it must rout and can't, so it is eliminated
+			output += play.Run("EndPhase", "click Switch Player", "EndPhase");
 			Assert.Contains("Unit #3 failed to Rout", output);
 			Assert.True(squad.isKIA);
-			Assert.False(U(play, 7).isKIA);
 			Assert.DoesNotContain("Error", output);
 			Assert.Equal(Scenario.PHASE_NAME_ADVANCE, play.ww2t.scenario.phaseName);
+		}
+	}
+
+	[Fact]
+	public void ABrokenUnitNeedNotRoutFromAnEnemyBeyondItsNormalRangeOrABrokenOne() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(TO_ROUT);
+			MMC russian = (MMC)U(play, 7);
+			russian.range = 1;
+			Assert.Contains("Error: Select a Unit that CAN or MUST rout", play.Run("DeselectAll", "SelectCounter 3", "SelectHex 2 3", "Rout"));
+			russian.range = 4;
+			Assert.Contains("Rout 2,2 to 2,3 German 1 MF", play.Run("Rout"));
+			string output = play.Run("EndPhase", "click Switch Player", "DeselectAll", "SelectCounter 7", "VoluntaryBreak", "SelectLocation 48", "LowCrawl");
+			Assert.Contains("Low Crawl 4,2 to 5,2 Russian 6 MF", output);
+			Assert.True(U(play, 7).isBroken && U(play, 7).locationID == 48);
+			// squad 3 is in the open, but the only known Russian in its sight is broken
+			output += play.Run("EndPhase");
+			Assert.DoesNotContain("failed to Rout", output);
+			Assert.False(U(play, 3).isKIA || U(play, 7).isKIA);
+			Assert.DoesNotContain("Error", output);
 		}
 	}
 
