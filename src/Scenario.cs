@@ -826,6 +826,7 @@ public class Scenario : AbstractFact
 				}
 				else {
 					LocControl lC = new LocControl(locationID,side);
+					lC.byDummyUnit = byDummyUnit;
 					locationControl.Add(lC);
 					locationControlByLocationID.Add(locationID,lC);
 				}

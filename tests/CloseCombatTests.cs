@@ -147,6 +147,19 @@ public class CloseCombatTests {
 		}
 	}
 
+	// A location only a dummy took in the setup (it was set up there, then elsewhere) is no one's again when the scenario ends.
+	[Fact]
+	public void ControlGainedByADummyEndsWithTheScenario() {
+		using (Play play = new Play()) {
+			int dummy = System.Array.IndexOf(Play.SET_UP, "CreateDummyUnit") + 1;
+			play.Run(Play.SET_UP.Take(dummy).Concat(new[] { "DeselectAll", "SelectCounter 12", "SelectHex 4 2", "SetupUnit" }).Concat(Play.SET_UP.Skip(dummy)).ToArray());
+			Location left = play.ww2t.map.GetHex(4, 3).GetLocation();
+			Assert.Equal(Scenario.SCENARIO_DEFENDER, left.GetControl());
+			Assert.Contains("Scenaro ended", play.Run(Repeat(87, "EndPhase", "click Switch Player")));
+			Assert.Equal("-", left.GetControl());
+		}
+	}
+
 	[Fact]
 	public void TheVictoryConditionsOfAScenarioAreTestedAndShownOnTheMap() {
 		using (Play play = new Play()) {
