@@ -68,6 +68,7 @@ public class ScenarioEditor : AbstractFact {
 		SetupArea sa = ww2t.selection.GetSetupArea(actor);
 		if (sa != null) {
 			ww2t.scenario.RemoveCounter(sa);
+			ww2t.selection.DeselectAllSetupAreas(actor);
 			// deassign removed SetupArea from any PlayerCounter
 			foreach (Counter c in ww2t.scenario.counters) {
 				if (c.Is(typeof(PlayerCounter))) {

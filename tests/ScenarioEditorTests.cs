@@ -90,6 +90,9 @@ public class ScenarioEditorTests {
 			Assert.Contains("Error: No Location(s) selected", printed);
 			Assert.Null(play.ww2t.scenario.GetCounterByID(0));
 			Assert.Equal(SetupCondition.NO_SETUP_AREA_DEFINED, ((Squad) play.ww2t.scenario.GetCounterByID(2)).setupCondition.setupAreaID);
+			// the removed area is no longer selected: counters are not assigned to it
+			Assert.Contains("Error: No SetupArea or Player Counter(s) selected", play.Run("SelectCounter 2", "AssignSetupCondition 0 0", "DeselectAll"));
+			Assert.Equal(SetupCondition.NO_SETUP_AREA_DEFINED, ((Squad) play.ww2t.scenario.GetCounterByID(2)).setupCondition.setupAreaID);
 			play.Run("SelectHex 3 3", "SelectHexAdd 3 4", "AddSetupArea");
 			Assert.Equal(new[] { 21, 22 }, ((SetupArea) play.ww2t.scenario.GetCounterByID(10)).locationIDs);
 		}
