@@ -177,7 +177,7 @@ public class Building : Terrain2D {
 
 		foreach(Direction dir in Map.ALL_DIRECTIONS) {
 			Hex h1 = ww2t.map.GetHexInDirectionOfHex(h, dir);
-			if(h1 != null && (object)h1.GetTerrain() == (object)this) {
+			if(h1 != null && h1.GetTerrain() == this) {
 				dirs.Add(dir);
 			}
 		}

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class HexVertex 
 {
-	public static Vector2 VERTEX_WORLD_POS_NORTH_WEST = new Vector2((float)-0.25, (float)0.4330127);
-    public static Vector2 VERTEX_WORLD_POS_NORTH_EAST = new Vector2((float)0.25, (float)0.4330127);
-    public static Vector2 VERTEX_WORLD_POS_EAST = new Vector2((float)0.5, (float)0.0);
-    public static Vector2 VERTEX_WORLD_POS_SOUTH_EAST = new Vector2((float)0.25, (float)-0.4330127);
-    public static Vector2 VERTEX_WORLD_POS_SOUTH_WEST = new Vector2((float)-0.25, (float)-0.4330127);
-    public static Vector2 VERTEX_WORLD_POS_WEST = new Vector2((float)-0.5, (float)0.0);
+	public static Vector2 VERTEX_WORLD_POS_NORTH_WEST = new Vector2(-0.25f, 0.4330127f);
+    public static Vector2 VERTEX_WORLD_POS_NORTH_EAST = new Vector2(0.25f, 0.4330127f);
+    public static Vector2 VERTEX_WORLD_POS_EAST = new Vector2(0.5f, 0.0f);
+    public static Vector2 VERTEX_WORLD_POS_SOUTH_EAST = new Vector2(0.25f, -0.4330127f);
+    public static Vector2 VERTEX_WORLD_POS_SOUTH_WEST = new Vector2(-0.25f, -0.4330127f);
+    public static Vector2 VERTEX_WORLD_POS_WEST = new Vector2(-0.5f, 0.0f);
     public static Vector2[] VERTEX_WORLD_POSITIONS = new Vector2[] { VERTEX_WORLD_POS_NORTH_WEST, VERTEX_WORLD_POS_NORTH_EAST, VERTEX_WORLD_POS_EAST, VERTEX_WORLD_POS_SOUTH_EAST, VERTEX_WORLD_POS_SOUTH_WEST, VERTEX_WORLD_POS_WEST };
 
 	public VertexDirection direction;

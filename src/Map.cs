@@ -362,7 +362,7 @@ public class Map : AbstractFact
     public Direction GetOppositeDirection(Direction d) {
 
         // NORTH == direction North == int zero value 
-        if((int)d == (int)Direction.North) {
+        if(d == Direction.North) {
             return Direction.South;
         }
         else if(d == Direction.NorthEast) {
