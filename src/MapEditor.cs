@@ -18,9 +18,9 @@ public class MapEditor : AbstractFact
         ww2t = ww2t_;
         this.priority = 20;
     }
-    public static float Radius7 = 0.5f;
-    public static float Y_DISTANCE = Radius7 * Mathf.Sin(Mathf.PI / 3) * 2;
-    public static float X_DISTANCE = Radius7 + Radius7 / 2;
+    public static float RADIUS = 0.5f;
+    public static float Y_DISTANCE = RADIUS * Mathf.Sin(Mathf.PI / 3) * 2;
+    public static float X_DISTANCE = RADIUS + RADIUS / 2;
 
 
 
