@@ -397,13 +397,6 @@ public class Hex: AbstractFact
 
 			
 
-			if (ContainsLocation(Location.TYPE_BASE))
-			{
-				Location lbase = GetLocationByType(Location.TYPE_BASE);
-				RemoveLocationType(lbase);
-				lbase.type = Location.TYPE_EXTERNAL;
-				AddLocationType(lbase);
-			}
 		}
 		else if ((l.type == Location.TYPE_EXTERNAL
 			&& ContainsLocation(Location.TYPE_EXTERNAL)) || l.level != Location.LEVEL_GROUND)
@@ -415,6 +408,13 @@ public class Hex: AbstractFact
 		else
 		{
 			vM.Log("Cannot remove Center location if there is no external location");
+		}
+		if (!ContainsLocation(Location.TYPE_EXTERNAL) && ContainsLocation(Location.TYPE_BASE))
+		{
+			Location lbase = GetLocationByType(Location.TYPE_BASE);
+			RemoveLocationType(lbase);
+			lbase.type = Location.TYPE_EXTERNAL;
+			AddLocationType(lbase);
 		}
 		RecalculateObstacleHeight();
 		RefreshHexSides();

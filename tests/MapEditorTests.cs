@@ -63,6 +63,21 @@ public class MapEditorTests {
 		}
 	}
 
+	// A wood removed from under a road leaves the road on the open ground below: no side keeps the wood; the map loads back.
+	[Fact]
+	public void AWoodRemovedFromUnderARoadLeavesTheRoadOnOpenGround() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Map", "NewMap 6 5", "SelectHex 2 2", "AddWood 3 0", "SelectHex 2 2", "AddRoad dirt 0 0");
+			int wood = play.ww2t.map.GetHex(2, 2).GetLocation(Location.TYPE_EXTERNAL).id;
+			string printed = play.Run("SelectHex 2 2", "SelectLocation " + wood, "RemoveTerrain", "SaveMapAs W1", "CloseMap", "LoadMap W1");
+			Assert.DoesNotContain("Error", printed);
+			Hex hex = play.ww2t.map.GetHex(2, 2);
+			Assert.Equal(new[] { "Road", "OpenGround" }, new[] { hex.GetTerrain(), hex.GetTerrain(Location.TYPE_EXTERNAL) }.Select(t => t.GetType().Name));
+			Assert.DoesNotContain(hex.hexSides, hs => hs.terrain is Wood);
+			Assert.True(hex.IsOpenGroundForMovement());
+		}
+	}
+
 	// TestLOS prints its result; with no terrain shapes only the rules that need no cast decide.
 	[Fact]
 	public void TestLOSPrintsWhatTheRulesWithoutACastDecide() {
