@@ -111,6 +111,7 @@ public class InspectorHexView : AbstractView
                     SetLocationSelection(l);
                     ResetProperties();
                     InspectProperties();
+                    InspectSetupAreas();
                 }
             }
         }

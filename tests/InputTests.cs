@@ -112,6 +112,16 @@ public class InputTests {
 		}
 	}
 
+	// A location added to the selection in the inspected hex keeps the hex inspector's setup area rows.
+	[Fact]
+	public void TheHexInspectorKeepsItsSetupAreasWhenALocationIsAdded() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Scenario", "click Select Scenario", "click TestScenario", "click Load", "SelectHex 5 2", "SelectLocationAdd 32");
+			Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "48, 32");
+			Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "Setup Area #1");
+		}
+	}
+
 	[Fact]
 	public void TheScenarioDescriptionOpensAndCloses() {
 		using (Play play = new Play()) {
