@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class CloseCombatInspectorDropDragHandlerCounter : MonoBehaviour, IBeginDragHandler, IDragHandler, IDropHandler {
+public class CloseCombatInspectorDropDragHandlerCounter : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler {
 
 	private CloseCombatAttackView closeCombatAttackView;
 
@@ -33,8 +33,16 @@ public class CloseCombatInspectorDropDragHandlerCounter : MonoBehaviour, IBeginD
 			}
 		}
 
+	// OnEndDrag. Let go anywhere: the copy goes and the counter is white again, unless a drop on a counter or row did it.
+	public virtual void OnEndDrag(PointerEventData pointerData) {
+		if (dragRepresentation != null) {
+			DestroyDragRepresentation();
+			}
+		}
+
 	public void DestroyDragRepresentation() {
 		Destroy(dragRepresentation);
+		dragRepresentation = null;
 		GameObject counterSprite = closeCombatAttackView.counterSprites[unit.id];
 		counterSprite.GetComponent<SpriteRenderer>().color = Color.white;
 		}

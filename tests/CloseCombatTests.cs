@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -70,6 +71,16 @@ public class CloseCombatTests {
 			play.Run(TO_CLOSE_COMBAT);
 			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
 			play.Run("DeselectAll", "SelectHex 4 2");
+			// a counter of the inspector dragged and let go outside any row or counter: the copy goes, the counter is white again
+			CloseCombatAttackView view = play.game.vM.closeCombatInspector.GetComponent<CloseCombatAttackView>();
+			CloseCombatInspectorDropDragHandlerCounter dragged = Object.FindObjectsOfType<CloseCombatInspectorDropDragHandlerCounter>().Single(h => h.unit.id == 2);
+			dragged.OnBeginDrag(new PointerEventData());
+			foreach (IEndDragHandler handler in dragged.GetComponents<IEndDragHandler>()) {
+				handler.OnEndDrag(new PointerEventData());
+			}
+			play.Run("");
+			Assert.Equal(Color.white, view.counterSprites[2].GetComponent<SpriteRenderer>().color);
+			Assert.DoesNotContain(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name == view.counterSprites[2].name + "(Clone)");
 			Assert.Contains("Error: You cannot change group assignments before not both players have locked their SMC", play.Run("AssignUnitToCCGroup 26 1 2"));
 			Assert.Contains("Error: Row to be assigned to does not exist", play.Run("AssignUnitToCCGroup 26 5 4"));
 			Assert.Contains("Error: No valid row index or unit ID", play.Run("AssignUnitToCCGroup 26 x 4"));

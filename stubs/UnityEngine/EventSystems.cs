@@ -53,6 +53,10 @@ namespace UnityEngine.EventSystems {
 		void OnDrag(PointerEventData eventData);
 	}
 
+	public interface IEndDragHandler : IEventSystemHandler {
+		void OnEndDrag(PointerEventData eventData);
+	}
+
 	public interface IDropHandler : IEventSystemHandler {
 		void OnDrop(PointerEventData eventData);
 	}
