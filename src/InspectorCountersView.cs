@@ -305,7 +305,7 @@ public class InspectorCountersView : AbstractView {
         SetHighlightImage(c);
 
         float rdHeight = 70f + counterSpriteFlags[c.id] * 18f;
-        var l = uiCounterRows[uiCounterRows.Count - 1].GetComponent<LayoutElement>();
+        var l = uiCounterRows[row].GetComponent<LayoutElement>();
         if (l.preferredHeight < rdHeight) {
             l.preferredHeight = rdHeight;
         }

@@ -122,6 +122,23 @@ public class InputTests {
 		}
 	}
 
+	// The flags of a support weapon make its possessor's row of the counter inspector taller, not the last row.
+	[Fact]
+	public void TheCounterInspectorFitsEachRowToItsOwnFlags() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run("EndPhase", "click Switch Player", "EndPhase", "click Switch Player", "DeselectAll", "SelectCounter 4", "SelectCounter 5", "SelectHex 5 2", "PrepFire");
+			play.Run("InspectPlayerCountersNew 2 2");
+			Assert.Equal(88f, RowHeight(4)); // leader 4 and its LMG 5 have fired: one flag each
+			Assert.Equal(70f, RowHeight(2)); // squad 2, in the last row, has none
+		}
+	}
+
+	private static float RowHeight(int counterID) {
+		Transform counter = Object.FindObjectsOfType<CounterRaycastIdentifier>().Single(i => i.counterID == counterID && i.gameObject.layer == Game.LAYER_MASK_UI).transform;
+		return counter.parent.parent.GetComponent<LayoutElement>().preferredHeight;
+	}
+
 	[Fact]
 	public void TheScenarioDescriptionOpensAndCloses() {
 		using (Play play = new Play()) {
