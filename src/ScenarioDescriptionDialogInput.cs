@@ -22,7 +22,7 @@ public class ScenarioDescriptionDialogInput : MonoBehaviour, InputInterface
         Command command = null;
         switch (item) {
             case "CLOSE":
-                iM.ww2t.game.vM.DestroyScemarioDescriptionDialog( );
+                iM.ww2t.game.vM.DestroyScenarioDescriptionDialog( );
                 break;
             }
         if (command != null) {

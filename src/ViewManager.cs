@@ -128,7 +128,7 @@ public class ViewManager {
 		}
 	}
 
-	public void DestroyScemarioDescriptionDialog() {
+	public void DestroyScenarioDescriptionDialog() {
 		if (scenarioDescriptionDialogView != null) {
 			RemoveView(scenarioDescriptionDialogView);
 			game.DestroyScenarioDescriptionDialog(scenarioDescriptionDialogView);
