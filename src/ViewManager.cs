@@ -116,6 +116,7 @@ public class ViewManager {
 
 	public void CreateScenarioDescriptionDialog() {
 		if (game.ww2t.ww2tmode == WW2TMode.Scenario || game.ww2t.ww2tmode == WW2TMode.ScenarioEditor) {
+			DestroyScenarioDescriptionDialog();
 			GameObject scenarioDescriptionDialog = game.CreateScenarioDescriptionDialog();
 			scenarioDescriptionDialogView = scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogView>();
 			ScenarioDescriptionDialogInput scenarioDescriptionDialogInput = scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogInput>();

@@ -143,8 +143,14 @@ public class InputTests {
 	public void TheScenarioDescriptionOpensAndCloses() {
 		using (Play play = new Play()) {
 			play.Run(hotseat);
-			Input<MapToolBarInput>("Canvas/Layout/Center/Center/Panel MapToolBar").Clicked(MapToolBarView.TOOLTIP_SCENARIO_DESCRIPTION);
+			MapToolBarInput toolBar = Input<MapToolBarInput>("Canvas/Layout/Center/Center/Panel MapToolBar");
+			toolBar.Clicked(MapToolBarView.TOOLTIP_SCENARIO_DESCRIPTION);
 			Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text.Contains("control the stone building"));
+			play.Run("click Close");
+			Assert.DoesNotContain("| Close", play.Run("buttons"));
+			// opened twice, it is one dialog, and one Close closes it
+			toolBar.Clicked(MapToolBarView.TOOLTIP_SCENARIO_DESCRIPTION);
+			toolBar.Clicked(MapToolBarView.TOOLTIP_SCENARIO_DESCRIPTION);
 			play.Run("click Close");
 			Assert.DoesNotContain("| Close", play.Run("buttons"));
 		}
