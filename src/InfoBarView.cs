@@ -148,14 +148,12 @@ public class InfoBarView : AbstractView {
         spacer.transform.SetParent(this.transform,false);
     }
     private void AddLabels(string[] items){
-        int count=0;
 		foreach(string item in items){
 			GameObject temp=(GameObject)UnityEngine.Object.Instantiate(infoBarTextPrefab);
 			Text tempText=temp.GetComponent<Text>();
 			labels.Add(item, tempText);	
 			temp.transform.SetParent(this.transform,false);
 			temp.GetComponent<Text>().text=item;
-            count++;
 		}
     }
     private void Clear(){

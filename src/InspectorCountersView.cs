@@ -64,7 +64,7 @@ public class InspectorCountersView : AbstractView {
         });
 
         var inspectDefenderButtonT = GameObject.Find("Canvas/Layout/Center/Left/Counter Inspector/Toggle Buttons/Button Defender").transform;
-        inspectDefenderButton = inspectDefenderButtonT.GetComponent<Button>() as Button;
+        inspectDefenderButton = inspectDefenderButtonT.GetComponent<Button>();
         inspectDefenderButton.onClick.AddListener(() => {
             inspectorInput.InspectDefender();
         });

@@ -186,15 +186,6 @@ public class InspectorHexView : AbstractView
         uiHighlightImages.Add(hightlightImage);
         locationImage.sprite = vM.spriteManager.GetTerrainSprite(l.terrain);
 
-        float deltaHeight = 0.0f;
-        if (l.terrain.Is(typeof(Building)))
-        {
-            Building b = (Building)l.terrain;
-            deltaHeight = l.hex.worldPos.y - b.worldPosY;
-            Vector2 locationPosition = RectTransformUtility.WorldToScreenPoint(vM.uiCamera, l.hex.worldPos);
-            Vector2 terrainPosition = RectTransformUtility.WorldToScreenPoint(vM.uiCamera, new Vector2(b.worldPosX, b.worldPosY));
-        }
-
         Vector3 offset = locationImage.sprite.bounds.min;
         float size = (locationImage.sprite.bounds.size.x * vM.uiCamera.orthographicSize);
         float scale = size / l.terrain.scale / 70;
