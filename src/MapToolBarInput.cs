@@ -29,7 +29,6 @@ public class MapToolBarInput : MonoBehaviour, InputInterface
         }
 
     public void Clicked(string item) {
-        Command command = null;
         switch (item) {
             case "Show/Hide Counters [H]":
                 iM.ww2t.game.vM.Display("ShowHideCounters", new object[ ] { item });
@@ -43,9 +42,6 @@ public class MapToolBarInput : MonoBehaviour, InputInterface
             case "Show Scenario Description":
                 iM.ww2t.game.vM.CreateScenarioDescriptionDialog();
                 break;
-            }
-        if (command != null) {
-            iM.ExecuteCommand(command);
             }
         iM.ww2t.game.vM.Display("HideTooltip", null);
         }

@@ -19,15 +19,10 @@ public class ScenarioDescriptionDialogInput : MonoBehaviour, InputInterface
     }
 
     public void Clicked(string item) {
-        Command command = null;
         switch (item) {
             case "CLOSE":
                 iM.ww2t.game.vM.DestroyScenarioDescriptionDialog( );
                 break;
-            }
-        if (command != null) {
-            // Dispatch cases to the InputManager.
-            iM.ExecuteCommand(command);
             }
         }
 

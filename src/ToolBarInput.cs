@@ -463,8 +463,6 @@ public class ToolBarInput : MonoBehaviour, InputInterface
 
     public void Clicked(string item)
     {
-        Command command = null;
-
         switch (item)
         {
             case "End Phase":
@@ -749,11 +747,6 @@ public class ToolBarInput : MonoBehaviour, InputInterface
             case "Street Dash":
                 iM.ww2t.Do(iM.ww2t.guiActor, "Dash");
                 break;
-        }
-
-        if (command != null)
-        {
-            iM.ExecuteCommand(command);
         }
 
         iM.ww2t.game.vM.Display("HideTooltip", null);
