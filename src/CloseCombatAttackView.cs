@@ -202,7 +202,7 @@ public class CloseCombatAttackView : AbstractView {
             CloseCombatAttack cCAttack = vM.game.ww2t.scenario.GetCloseCombatAttack(l);
             InspectCloseCombatAttack(cCAttack, actor, viewSide);
 
-            if (viewSide == vM.game.ww2t.scenario.attacker) {
+            if (currentViewSide == vM.game.ww2t.scenario.attacker) {
                 inspectAttackerButton.interactable = false;
                 inspectDefenderButton.interactable = true;
             } else {
@@ -210,7 +210,7 @@ public class CloseCombatAttackView : AbstractView {
                 inspectDefenderButton.interactable = false;
             }
 
-            if (viewSide == vM.game.ww2t.scenario.attacker) {
+            if (currentViewSide == vM.game.ww2t.scenario.attacker) {
                 ShowCloseCombatOdds(cCAttack.attackerCCTColumns, cCAttack.attackerGroupsOfAttacker, cCAttack.defenderGroupsOfAttacker);
             } else {
                 ShowCloseCombatOdds(cCAttack.defenderCCTColumns, cCAttack.defenderGroupsOfDefender, cCAttack.attackerGroupsOfDefender);
@@ -224,7 +224,7 @@ public class CloseCombatAttackView : AbstractView {
         Reset();
 
         //We dont know which view we start on; if we start on defender (from derived type change), need to flip sides
-        if (viewSide == string.Empty) {
+        if (string.IsNullOrEmpty(viewSide)) {
             viewSide = actor;
         }
 

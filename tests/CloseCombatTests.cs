@@ -104,6 +104,18 @@ public class CloseCombatTests {
 		}
 	}
 
+	// Opened by a command before the player looked at it, the close combat inspector shows the player's own side.
+	[Fact]
+	public void TheCloseCombatInspectorFirstOpenedByACommandShowsThePlayersSide() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(TO_CLOSE_COMBAT);
+			Assert.Contains("Assigned SMC to MMC", play.Run("AssignSMCToCCMMC 26 4 2"));
+			Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "1-1");
+			Assert.DoesNotContain("Don't attack (disabled)", play.Run("buttons"));
+		}
+	}
+
 	[Fact]
 	public void ALeaderAssignedToAnotherSquadLeavesTheFirstAndAKilledUnitsWeaponIsCheckedOnce() {
 		using (Play play = new Play()) {
