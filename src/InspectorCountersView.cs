@@ -390,7 +390,7 @@ public class InspectorCountersView : AbstractView {
                         AddProperty((int)Properties.isExhausted, u.isExhausted.ToString());
                         AddProperty((int)Properties.isPinned, u.isPinned.ToString());
                         AddProperty((int)Properties.hasMoveEnded, u.hasMoveEnded.ToString());
-                        AddProperty((int)Properties.mf, u.mfSpent.ToString());
+                        AddProperty((int)Properties.mfSpent, u.mfSpent.ToString());
                         AddProperty((int)Properties.mustRout, u.mustRout.ToString());
                         AddProperty((int)Properties.canRout, u.canRout.ToString());
                         AddProperty((int)Properties.mustCC, u.mustCC.ToString());

@@ -7,7 +7,7 @@ public enum Properties {
     location,
     nationality,
     MF,
-    mf,
+    mfSpent,
     ipp,
     possessedBy,
     isBroken,
