@@ -101,7 +101,7 @@ public abstract class AbstractPhase: AbstractFact, Phase {
 		}
 		
 		if(result) { //Checking if connection with the client is established
-			if(ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN) {
+			if(ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
 			
 				if(!ww2t.game.net.isConnected) {
 					result = false;
