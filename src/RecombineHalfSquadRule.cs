@@ -134,6 +134,7 @@ public class RecombineHalfSquadRule : AbstractPhaseRule
 			Squad squad = this.halfSquads[0].Recombine(this.halfSquads[1]);
 			this.vM.Log("Half Squads recombined into Squad # " + squad.id);
 		    this.ww2t.scenario.infantriesAttemptedRecombine.Add(squad.id);
+		    this.ww2t.scenario.infantriesAttemptedRecombine.Add(this.leader.id);
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck(this.ww2t);
 			List<Unit> units = new List<Unit>();
 			units.Add((Unit)this.leader);

@@ -107,6 +107,10 @@ public class HotseatTests {
 			Assert.Equal(halves[0], lmg.isPossessedBy);
 			output += play.Run("DeselectAll", "SelectCounter " + halves[0], "SelectCounter " + halves[1], "SelectCounter 4", "click Recombine Half Squad");
 			Assert.Contains("Half Squads recombined into Squad #", output);
+			// the leader has assisted one recombination this phase: not a second (the new squad split again)
+			int[] others = play.ww2t.scenario.counters.OfType<Squad>().Last().Deploy().Select(h => h.id).ToArray();
+			Assert.Contains("Error: One of the selected Units already attempted to Recombine or assisted in it",
+				play.Run("DeselectAll", "SelectCounter " + others[0], "SelectCounter " + others[1], "SelectCounter 4", "RecombineHalfSquad"));
 			lmg.DropFromInfantry();
 			output += play.Run("DeselectAll", "SelectCounter 3", "SelectCounter 5", "click Recover Support Weapon");
 			Assert.Contains("Recover SW German", output);
