@@ -118,7 +118,7 @@ public class TargetSniperRule : AbstractPhaseRule
                 List<PlayerCounter> playerCountersAtLocation = resultHex.GetUnitsAsPlayerCounters(sniperEvent.againstSide, attackedLocation);
                 Sniper snipedSniper = ww2t.scenario.GetSniper(sniperEvent.againstSide);
 
-                if (!snipedSniper.IsOffboard() && snipedSniper.hex == attackedLocation.hex
+                if (snipedSniper != null && !snipedSniper.IsOffboard() && snipedSniper.hex == attackedLocation.hex
                     && !playerCountersAtLocation.Contains(snipedSniper))
                 {
                     playerCountersAtLocation.Add(snipedSniper);

@@ -63,6 +63,14 @@ public class HotseatTests {
 			Assert.DoesNotContain("Error", output);
 			Assert.Null(play.ww2t.scenario.GetSniper(Scenario.SCENARIO_ATTACKER));
 			Assert.Contains("Sniper placement committed by  German", output);
+
+			// the Russian sniper, activated by the German prep fire DR, attacks a side that has no sniper of its own
+			output = play.Run(END_SETUP) + play.Run("EndPhase", "click Switch Player", "EndPhase", "click Switch Player",
+				"DeselectAll", "SelectCounter 2", "SelectCounter 4", "SelectCounter 5", "SelectCounter 7", "SetRandomSeed 76", "PrepFire");
+			Assert.Contains("Effective Sniper Attack by Russian", output);
+			output = play.Run("click Switch Player", "click Target Sniper");
+			Assert.Contains("Sniper Attack Result Russian", output);
+			Assert.DoesNotContain("Error", output);
 		}
 	}
 
