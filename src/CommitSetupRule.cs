@@ -101,7 +101,7 @@ public class CommitSetupRule : AbstractPhaseRule {
 								canConceal = true;
 							} else {
 								bool canCheckForSurprise = true;
-								foreach(Unit unitDefender in ww2t.scenario.GetUnits(actor)) {
+								foreach(Unit unitDefender in ww2t.scenario.GetUnits(ww2t.scenario.GetOtherSide(actor))) {
 									if (unitDefender.location.hex.DistanceFrom(unit.location.hex) < 17) {
 										canCheckForSurprise = false;
 										break;
