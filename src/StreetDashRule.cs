@@ -250,7 +250,7 @@ public class DashRule : AbstractPhaseRule {
 					}
 					MovementRule.ShowDummyStackRemovedEvent(ww2t, ww2t.scenario.defender, destination);
 				} else if (retreatNormalStack) {
-					MovementRule.ShowForcedBackEvent(ww2t, actor, destination, movingStack.GetUnits());
+					MovementRule.ShowForcedBackEvent(ww2t, actor, destination, defenderUnits);
 				} 
 				ConcealmentCheck concealmentCheck = new ConcealmentCheck(ww2t);
 				concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(movingStack.GetUnits(), true, false);
