@@ -102,16 +102,6 @@ public class SetupUnitRule : AbstractPhaseRule
                     }
                 }
             }
-            subtractConcealmentPoint = false;
-            if (canDo && containsConcealed && getsSplit)
-            {
-                subtractConcealmentPoint = true;
-                if (setupArea.concealmentPoints == 0 && !addConcealmentPoint)
-                {
-                    tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
-                    canDo = false;
-                }
-            }
             addConcealmentPoint = false;
             if (canDo)
             {
@@ -122,6 +112,16 @@ public class SetupUnitRule : AbstractPhaseRule
                         addConcealmentPoint = true;
                         break;
                     }
+                }
+            }
+            subtractConcealmentPoint = false;
+            if (canDo && containsConcealed && getsSplit)
+            {
+                subtractConcealmentPoint = true;
+                if (setupArea.concealmentPoints == 0 && !addConcealmentPoint)
+                {
+                    tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
+                    canDo = false;
                 }
             }
         }

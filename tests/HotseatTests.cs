@@ -35,6 +35,11 @@ public class HotseatTests {
 			output += play.Run("DeselectAll", "SelectCounter " + dummy.id, "click Remove Dummy Unit", "SelectSetupArea 1", "SelectHex 4 3", "CreateDummyUnit");
 			Assert.True(dummy.isRemoved);
 			Assert.Equal(0, ((SetupArea)C(play, 1)).concealmentPoints);
+			// with no point left, a concealed unit still leaves its concealed stack for another concealed one, and back
+			output += play.Run("DeselectAll", "SelectCounter 8", "SelectHex 4 3", "SetupUnit");
+			Assert.Equal(27, C(play, 8).locationID);
+			output += play.Run("DeselectAll", "SelectCounter 8", "SelectLocation 48", "SetupUnit");
+			Assert.Equal(0, ((SetupArea)C(play, 1)).concealmentPoints);
 			output += play.Run(SETUP.Skip(16).ToArray());
 			Assert.Contains("Error: You are currently not the active player", play.Run("EndPhase"));
 			Assert.False(play.ww2t.scenario.attackerHasEndedPhase);
