@@ -138,7 +138,7 @@ public class MinimumMovementRule : AbstractPhaseRule {
 						break;
 					}
 
-					movingUnits.Add((Unit)unit);
+					movingUnits.Add(unit);
 				}
 			}
 

@@ -144,7 +144,7 @@ public class MovementRule : AbstractPhaseRule {
 						}
 					}
 					
-					movingUnits.Add((Unit)unit);
+					movingUnits.Add(unit);
 				}
 			}
 			

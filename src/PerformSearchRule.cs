@@ -221,7 +221,7 @@ public class PerformSearchRule : AbstractPhaseRule
             }
 
             ConcealmentCheck conceal = new ConcealmentCheck(ww2t);
-            List<Unit> revealingUnits = new List<Unit>((Unit[])ww2tSearchEvent.GetMovingStack().GetUnits().ToArray());
+            List<Unit> revealingUnits = new List<Unit>(ww2tSearchEvent.GetMovingStack().GetUnits());
 
             conceal.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(revealingUnits, true, false);
             conceal.RequestRevealEvent(revealingUnits, this.ww2tSearchEvent.previousActor, ww2t.scenario.GetOtherSide(actor));

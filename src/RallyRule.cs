@@ -195,7 +195,7 @@ public class RallyRule : AbstractPhaseRule
             this.ww2t.game.vM.Display("ShowEvent", new object[] { viewEvent });
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck(this.ww2t);
 			List<Unit> units = new List<Unit>();
-			units.Add((Unit)this.leaderThatRallies);
+			units.Add(this.leaderThatRallies);
 			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(units, true, false);
 			concealmentCheck.RequestRevealEvent(units, actor, this.ww2t.scenario.GetOtherSide(actor));
 			this.phase.Test_UI(this.ww2t.guiActor);

@@ -137,8 +137,8 @@ public class RecombineHalfSquadRule : AbstractPhaseRule
 		    this.ww2t.scenario.infantriesAttemptedRecombine.Add(this.leader.id);
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck(this.ww2t);
 			List<Unit> units = new List<Unit>();
-			units.Add((Unit)this.leader);
-			units.Add((Unit)squad);
+			units.Add(this.leader);
+			units.Add(squad);
 			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(units, true, false);
 			concealmentCheck.RequestRevealEvent(units, actor, this.ww2t.scenario.GetOtherSide(actor));
 			this.phase.Test_UI(this.ww2t.guiActor);

@@ -156,7 +156,7 @@ public class RecoverSWRule : AbstractPhaseRule {
 
             DiceRoll diceRoll = ww2t.dice.Roll(1);
 
-            int unmodifiedDR = (int)diceRoll.sum;
+            int unmodifiedDR = diceRoll.sum;
             float modifiedDR = unmodifiedDR + this.drm.result;
 
             viewEvent.AddValue(recoveringInfantry.GetType().ToString() + " #" + recoveringInfantry.id + "  dr " + unmodifiedDR + (drm.result < 0? " -" : " +") + Mathf.Abs(drm.result) + " DRM = ", Color.black);

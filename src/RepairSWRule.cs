@@ -126,7 +126,7 @@ public class RepairSWRule : AbstractPhaseRule {
         bool canDo = Test(actor);
         if (canDo) {
             DiceRoll diceRoll = ww2t.dice.Roll(1);
-            int repairRoll = (int)diceRoll.sum;
+            int repairRoll = diceRoll.sum;
             vM.Log("Repair attempt for Support Weapon #" + this.repairedSupportWeapon.id + " with dr " + repairRoll);
             if (repairRoll <= this.repairedSupportWeapon.repairNumber) {
                 repairedSupportWeapon.Repair();
