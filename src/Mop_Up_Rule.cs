@@ -171,19 +171,19 @@ public class MopUpRule : AbstractPhaseRule {
 			}
 
 			// Remove all broken Defender units (that aren't hidden).
-			bool defenderHasUnitThatsNotConcealedOrHidden = false;
+			bool defenderHasConcealedOrHiddenUnit = false;
 			List<Unit> brokenUnits = new List<Unit>();
 			foreach (Unit enemyUnit in enemyUnits) {
 				if (enemyUnit.Is(typeof(Dummy))) {
 					enemyUnit.Unconceal();
 					vM.Log("Removed Dummy Unit # " + enemyUnit.id);
 				} else if (enemyUnit.IsConcealed()) {
-					defenderHasUnitThatsNotConcealedOrHidden = true;
+					defenderHasConcealedOrHiddenUnit = true;
 				} else if (enemyUnit.IsHidden()) {
 					enemyUnit.Unhide();
 					enemyUnit.Conceal();
 					enemyUnit.Refresh();
-					defenderHasUnitThatsNotConcealedOrHidden = true;
+					defenderHasConcealedOrHiddenUnit = true;
 					vM.Log("Hidden Unit # " + enemyUnit.id + " now concealed");
 				} else if(enemyUnit.isBroken){
 					brokenUnits.Add(enemyUnit);
@@ -196,7 +196,7 @@ public class MopUpRule : AbstractPhaseRule {
 			viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.blue);
 			viewEvent.AddLine();
 
-			if (!defenderHasUnitThatsNotConcealedOrHidden) {
+			if (!defenderHasConcealedOrHiddenUnit) {
 				// remove broken enemy from play as stated in 14.3 Mop Up clear
 				foreach (Unit brokenUnit in brokenUnits) {
 					brokenUnit.KillInAction();
