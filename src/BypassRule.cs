@@ -234,15 +234,15 @@ public class BypassRule : AbstractPhaseRule {
 			}
 			if(canDo) {
 				List<Hex> hexesToCheck = GetEnterableHexesFromBypass(ww2t, hex, hexSidesOrdered[hexSidesOrdered.Count-1].direction, bypassDirection);
-				float smallestCasualtyReductionMovementFactor = 100;
+				float smallestMFOfNextMove = 100;
 				foreach(Hex hexToCheck in hexesToCheck) {
-					smallestCasualtyReductionMovementFactor =
+					smallestMFOfNextMove =
 						Mathf.Min(
-							smallestCasualtyReductionMovementFactor,
+							smallestMFOfNextMove,
 							ww2t.terrainChart.GetMF(targetLocation, hexToCheck.GetLocation())
 						);
 				}
-				if(smallestCasualtyReductionMovementFactor > mfLeft) {
+				if(smallestMFOfNextMove > mfLeft) {
 					tooltip = Tooltip.TOOLTIP_BYPASS_MF_AFTER;
 					canDo = false;
 				}
