@@ -102,10 +102,10 @@ public class CloseCombatPhase : AbstractPhase
 			if (cc.location.terrain.Is(typeof(Wood)) || cc.location.terrain.Is(typeof(Building))) {
 				cc.qualifiesForAmbush = true;
 			}
-			bool onlySupportWeapons = true;
+			bool noSMC = true;
 			foreach (Unit u in cc.attackerUnits) {
 				if (u.Is(typeof(SMC))) {
-					onlySupportWeapons = false;
+					noSMC = false;
 				}
 				if (cc.qualifiesForAmbush) {
 					if (u.isInMelee) {
@@ -115,15 +115,15 @@ public class CloseCombatPhase : AbstractPhase
 					}
 				}
 			}
-			if (onlySupportWeapons) {
+			if (noSMC) {
 				cc.attackerSMCLocked = true;
 			}
-			onlySupportWeapons = true;
+			noSMC = true;
 			DRM ambushDRMDefender = new DRM();
 			ambushDRMDefender.SetModifier(DRModifier.LEADERSHIP(99f)); // LEADERSHIP set to 99f means not set
 			foreach (Unit u in cc.defenderUnits) {
 				if (u.Is(typeof(SMC))) {
-					onlySupportWeapons = false;
+					noSMC = false;
 				}
 				if (cc.qualifiesForAmbush) {
 					if (u.isInMelee) {
@@ -133,7 +133,7 @@ public class CloseCombatPhase : AbstractPhase
 					}
 				}
 			}
-			if (onlySupportWeapons) {
+			if (noSMC) {
 				cc.defenderSMCLocked = true;
 			}
 			if (cc.qualifiesForAmbush) {
