@@ -173,13 +173,13 @@ public class MinimumMovementRule : AbstractPhaseRule {
 				tooltip = Tooltip.TOOLTIP_MOVEMENT_STACK_OLD_AND_NEW;
 				canDo = false;
 			} else {
-					MovingStack unedMoStBypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();
-					if (unedMoStBypassStack != null) {
+					MovingStack unfinishedBypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();
+					if (unfinishedBypassStack != null) {
 						tooltip = Tooltip.TOOLTIP_MOVEMENT_BYPASS_NOT_ENDED;
 						canDo = false;
 					} else {
-						MovingStack unedMoStDashStack = ww2t.scenario.GetLastUnfinishedDashStack();
-						if (unedMoStDashStack != null) {
+						MovingStack unfinishedDashStack = ww2t.scenario.GetLastUnfinishedDashStack();
+						if (unfinishedDashStack != null) {
 							tooltip = Tooltip.TOOLTIP_MOVEMENT_DASH_NOT_ENDED;
 							canDo = false;
 						}

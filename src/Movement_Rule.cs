@@ -181,8 +181,8 @@ public class MovementRule : AbstractPhaseRule {
 				canDo = false;
 			} else {
 				// If a MovingStack is pending due to a BYPASS, it may not be continued using a different movement command.
-				MovingStack unedMoStBypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();
-				if (unedMoStBypassStack != null) {
+				MovingStack unfinishedBypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();
+				if (unfinishedBypassStack != null) {
 					if (movingStackQuery.containsNewUnit) {
 						tooltip = Tooltip.TOOLTIP_MOVEMENT_BYPASS_NOT_ENDED;
 						canDo = false;
@@ -192,9 +192,9 @@ public class MovementRule : AbstractPhaseRule {
 							tooltip = Tooltip.TOOLTIP_BYPASS_STACK_SPLIT;
 							canDo = false;
 						} else {
-							List<Hex> enterableHexes = BypassRule.GetEnterableHexesFromBypass(ww2t, unedMoStBypassStack.GetLastLocation().hex,
-							                                                                 unedMoStBypassStack.GetDirectionOfLastBypassedHexSide(),
-							                                                                 unedMoStBypassStack.GetDirectionOfLastBypass());
+							List<Hex> enterableHexes = BypassRule.GetEnterableHexesFromBypass(ww2t, unfinishedBypassStack.GetLastLocation().hex,
+							                                                                 unfinishedBypassStack.GetDirectionOfLastBypassedHexSide(),
+							                                                                 unfinishedBypassStack.GetDirectionOfLastBypass());
 							if (!enterableHexes.Contains(location.hex)) {
 								tooltip = Tooltip.TOOLTIP_MOVEMENT_BYPASS_ENTERABLE_HEXES;
 								canDo = false;
@@ -203,8 +203,8 @@ public class MovementRule : AbstractPhaseRule {
 					}
 				} else {
 					// If a MovingStack is pending due to a DASH, it may not be continued using a different movement command.
-					MovingStack unedMoStDashStack = ww2t.scenario.GetLastUnfinishedDashStack();
-					if (unedMoStDashStack != null) {
+					MovingStack unfinishedDashStack = ww2t.scenario.GetLastUnfinishedDashStack();
+					if (unfinishedDashStack != null) {
 						if (movingStackQuery.containsNewUnit) {
 							tooltip = Tooltip.TOOLTIP_MOVEMENT_DASH_NOT_ENDED;
 							canDo = false;
