@@ -1,6 +1,4 @@
 using UnityEngine;
-using Games.SquadLeader;
-using Types;
 
 
 public class PinTaskCheckResult
