@@ -1,6 +1,6 @@
 // Stands in for the game's own web service server (accounts, sessions, matches, applications, and the
 // host/join hand-over to an online room), which is not here. In memory, HTTP + JSON on 127.0.0.1, answering
-// exactly the calls the game's client (src/Assets/Scripts/Network/WebService.cs) makes. Every answer is
+// exactly the calls the game's client (src/WebService.cs) makes. Every answer is
 // {"result":"ok"|"error","payload":...}; the caller's session id comes in the header X-Session.
 using System;
 using System.Collections.Generic;
