@@ -53,22 +53,26 @@ public class UDPBroadcast {
 		try {
 			if (receiver == null) {
 				receiver = new UdpClient(Net.BROADCAST_PORT);
-				receiver.BeginReceive(new AsyncCallback(ReceiveData), null);
+				receiver.BeginReceive(new AsyncCallback(ReceiveData), receiver);
 			}
 		} catch(SocketException e) {
 			Debug.Log(e.Message);
 		}
 	}
 
+	// ReceiveData. On a thread of the pool; once StopUDPClient has closed its client, the receive ends.
 	private void ReceiveData(IAsyncResult result) {
 		IPEndPoint receiveIpGroup = new IPEndPoint(IPAddress.Any, Net.BROADCAST_PORT);
+		UdpClient client = (UdpClient)result.AsyncState;
 		Byte[] received;
-		if (receiver != null) {
-			received = receiver.EndReceive(result, ref receiveIpGroup);
-		} else {
+		try {
+			received = client.EndReceive(result, ref receiveIpGroup);
+			client.BeginReceive(new AsyncCallback(ReceiveData), client);
+		} catch (ObjectDisposedException) {
+			return;
+		} catch (SocketException e) when (e.SocketErrorCode == SocketError.OperationAborted) {
 			return;
 		}
-		receiver.BeginReceive(new AsyncCallback(ReceiveData), null);
 		ipReceived = Encoding.ASCII.GetString(received);
 	}
 

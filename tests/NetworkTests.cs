@@ -109,11 +109,14 @@ public class NetworkTests : IDisposable {
 		}
 	}
 
-	// A LAN client that exits play stops listening for the host's broadcast.
+	// A LAN client that exits play stops listening for the host's broadcast, and the closed listener ends its
+	// pending receive without an exception (time and again, as the end of a receive races with the close).
 	[Fact]
 	public void ALANClientStopsListeningAtExitPlay() {
 		using (Play play = new Play()) {
-			Assert.Contains("Network stopped", play.Run("click Play Match", "click LAN (Client)", "click Exit Play"));
+			for (int i = 0; i < 50; i++) {
+				Assert.Contains("Network stopped", play.Run("click Play Match", "click LAN (Client)", "click Exit Play"));
+			}
 			new UdpClient(Net.BROADCAST_PORT).Close();
 		}
 	}
