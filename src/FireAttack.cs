@@ -439,8 +439,12 @@ public class FireAttackResolution {
 					if(!u.isKIA) {
 						if(u.isBroken) {
 							Infantry i = u.CasualtyReduction(false);
-							unitsReduced++;
-							affectedUnits.Add(i);
+							if(i!=null) {
+								unitsReduced++;
+								affectedUnits.Add(i);
+							} else {
+								unitsEliminated++;
+							}
 							affectedUnits.Remove(u);
 						} else {
 							u.Break();
