@@ -106,7 +106,8 @@ public class FireAttack  {
 			ComputIFTResult(fireGroup, originalDR, 0);
 		} else {
 			ww2t.game.vM.Log("DC malfunctioned on original DR: "+ originalDR + " ("+ diceRoll.result[0] +","+diceRoll.result[1]+"), finalDR ");
-			ComputIFTResult(fireGroup, originalDR, 0);
+			//a malfunctioned DC does not detonate: shifted off the table, no result
+			ComputIFTResult(fireGroup, originalDR, -ww2t.infantryFireTable.columns.Count);
 		}
 
 		resolution = new FireAttackResolution(ww2t, fireAttackTarget);

@@ -217,6 +217,20 @@ public class FireTests {
 		}
 	}
 
+	// A DC that malfunctions (original DR 10: -2 for a thrower that is not elite) does not detonate.
+	[Fact]
+	public void AThrownDemolitionChargeThatMalfunctionsDoesNotDetonate() {
+		using (Play play = PrepFire(SW("DemolitionCharge", 30, 15, "German", "scenarioAttacker", 30, 0, 3))) {
+			play.Run("EndPhase", "DeselectAll", "SelectCounter 3", "SelectCounter 30", "SelectHex 3 2", "Move", "click Switch Player", "Pass",
+				"click Switch Player", "EndPhase", "click Switch Player", "EndPhase", "click Switch Player");
+			string printed = play.Run("DeselectAll", "SelectCounter 30", "SelectLocation 26", "SetRandomSeed 6", "click Throw Demolition Charge");
+			Assert.Contains("DC malfunctioned on original DR: 10 (5,5)", printed);
+			Assert.Contains("Thrown DC Detonation German \nOriginal DR 10 (5,5) \nLOC #26 DRM +3  = Final DR 13 \nNONE/0 0 FP (30) Units #7", printed);
+			Assert.False(C<Unit>(play, 7).isBroken || C<Unit>(play, 7).isPinned);
+			Assert.Null(C<DemolitionCharge>(play, 30));
+		}
+	}
+
 	// A machine gun in a building that keeps its rate of fire gets a covered arc, turned until it covers the target.
 	[Fact]
 	public void AnMMGKeepingItsRateOfFireSetsItsCoveredArc() {
