@@ -192,7 +192,7 @@ public class Unit : PlayerCounter {
     PinTaskCheckResult ptcResult = new PinTaskCheckResult(ww2t, this, diceRoll, number);
 
     vM.Log("Infantry # " + id + " performs Pin Task Check, original DR of " + ptcResult.originalDR + ", finalDR " + ptcResult.finalDR);
-    if (diceRoll.sum > GetMorale()) {
+    if (ptcResult.finalDR > GetMorale()) {
       if (isBroken) {
         vM.Log("Infantry # " + id + " pinned to no effect since already broken");
       } else {

@@ -124,6 +124,19 @@ public class FireTests {
 		}
 	}
 
+	// A pin task check is passed on a final DR (original DR and modifiers, here a leader's -1) not above the morale.
+	[Fact]
+	public void TheLeadersDRMCountsInThePinTaskCheckOfTheUnitsWithHim() {
+		using (Play play = PrepFire("<Counter xsi:type=\"Leader\"><id>31</id><locationID>26</locationID><nationality>Russian</nationality><owner>scenarioDefender</owner>"
+			+ "<setupCondition><turn>0</turn><phase>0</phase><setupAreaID>1</setupAreaID></setupCondition><morale>8</morale><brokenMorale>8</brokenMorale>"
+			+ "<leadershipDRM>-1</leadershipDRM></Counter>\n")) {
+			string printed = play.Run("SelectCounter 3", "SelectCounter 4", "SelectCounter 5", "SelectCounter 7", "SetRandomSeed 4", "PrepFire");
+			Assert.Contains("PTC/0 4 FP (5.5) Units #7 #31", printed);
+			Assert.Contains("Infantry # 7 performs Pin Task Check, original DR of 8, finalDR 7\nInfantry # 7 passed PTC", printed);
+			Assert.False(C<Unit>(play, 7).isPinned);
+		}
+	}
+
 	[Fact]
 	public void AnLMGThatKeepsItsRateOfFirePrepFiresAgain() {
 		using (Play play = PrepFire()) {
