@@ -419,11 +419,11 @@ public class FireGroup
                     if (LOS.hasLOS)
                     {
                         fireGroupFP.AddLocationWithLOSTo(kV.Value);
+                        hindranceDRM.SetModifier(DRModifier.HINDRANCE(Mathf.Max(hindranceDRM.GetModifier(DRModifier.HINDRANCE_NAME), LOS.hindranceDRM)));
                     }
                     else
                     {
                         fireGroupFP.AddLocationWithoutLOSTo(kV.Value);
-                        hindranceDRM.SetModifier(DRModifier.HINDRANCE(Mathf.Max(hindranceDRM.GetModifier(DRModifier.HINDRANCE_NAME), LOS.hindranceDRM)));
                     }
 
                     SetSupportWeaponFirepower(fireGroupFP, ref canDo, ref tooltip, sw, kV.Value, fireAttack);
