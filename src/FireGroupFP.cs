@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class FireGroupFP
@@ -59,7 +60,7 @@ public class FireGroupFP
 
     public bool HasFPModifier(string name)
     {
-        return fpm.HasModifier(name);
+        return fpm.HasModifier(name) || locationFPMs.Values.Any(locationFPM => locationFPM.HasModifier(name));
     }
 
     public void SetToAssaultFire()

@@ -102,6 +102,20 @@ public class FireTests {
 		}
 	}
 
+	// Assault fire's +1 FP is not for an attack at long range (squad 31: range 1, 2 hexes from squad 7): 4 FP, halved twice.
+	[Fact]
+	public void AnAssaultFiringSquadGetsNoBonusAtLongRange() {
+		using (Play play = PrepFire("<Counter xsi:type=\"Squad\"><id>31</id><locationID>14</locationID><nationality>German</nationality><owner>scenarioAttacker</owner>"
+			+ "<setupCondition><turn>0</turn><phase>0</phase><setupAreaID>0</setupAreaID></setupCondition><morale>7</morale><brokenMorale>7</brokenMorale>"
+			+ "<clazz>1</clazz><variant>467</variant><fp>4</fp><range>1</range><assaultFire>true</assaultFire></Counter>\n")) {
+			play.Run(FIRST_FIRE);
+			play.Run(TO_DEFENSIVE_FIRE);
+			play.Run("EndPhase", "click Switch Player");
+			string printed = play.Run("DeselectAll", "SelectCounter 31", "SelectCounter 7", "SetRandomSeed 2", "AdvanceFire");
+			Assert.Contains("AdvFire German LOS \nOriginal DR 8 (6,2) \nLOC #26 DRM +0  = Final DR 8 \nNONE/0 1 FP (1) Units #7", printed);
+		}
+	}
+
 	// The fire table's results applied to squad 7 (KIA, K, NMC, PTC, none), cowering and the LMG's breakdown.
 	[Theory]
 	[InlineData(76, "3 4 5", "KIA/1 4 FP (5.5) Units #7", "Unit #7(Squad 4-4-7) killed in action")]
