@@ -455,13 +455,13 @@ public class CloseCombatAttack:AbstractFact
 				if(cUnitRowIx<rowIx)
 				{
 					rowIx--;
-					for(int k=rowIx;k<attackGroups.Count;k++)
+				}
+				for(int k=cUnitRowIx;k<attackGroups.Count;k++)
+				{
+					var ccag=attackGroups[k];
+					foreach(var unit in ccag.units)
 					{
-						var ccag=attackGroups[k];
-						foreach(var unit in ccag.units)
-						{
-							unitsToRows[unit.id]=k;
-						}
+						unitsToRows[unit.id]=k;
 					}
 				}
 			}

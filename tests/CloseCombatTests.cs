@@ -136,6 +136,22 @@ public class CloseCombatTests {
 		}
 	}
 
+	// A unit moved out of a row that it leaves empty: the rows after it move up, and their units with them.
+	[Fact]
+	public void AGroupLeftEmptyIsRemovedAndTheGroupsAfterItMoveUp() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(TO_CLOSE_COMBAT);
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			play.Run("DeselectAll", "SelectHex 4 2", "AssignUnitToCCGroup 26 1 4", "click Lock Leader");
+			Assert.Contains("Assigned Unit to Group", play.Run("AssignUnitToCCGroup 26 2 2"));
+			Assert.Equal(new[] { 4, 2 }, cc.attackerGroupsOfAttacker.Select(g => g.units.Single().id));
+			string printed = play.Run("AssignUnitToCCGroup 26 1 4");
+			Assert.DoesNotContain("Error", printed);
+			Assert.Equal(new[] { 2, 4 }, cc.attackerGroupsOfAttacker.Single().units.Select(u => u.id));
+		}
+	}
+
 	[Fact]
 	public void ASideWithAmbushStatusWithdrawsFromTheCloseCombat() {
 		using (Play play = new Play()) {
