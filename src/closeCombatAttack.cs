@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class CloseCombatAttack:AbstractFact
@@ -100,6 +101,14 @@ public class CloseCombatAttack:AbstractFact
 				if(u!=null)
 				{
 					defenderUnits.Add(u);
+				}
+			}
+			
+			foreach(var u in attackerUnits.Concat(defenderUnits))
+			{
+				if(u.Is(typeof(MMC)))
+				{
+					mmcToSMC.Add((MMC)u,new List<SMC>());
 				}
 			}
 			
@@ -385,10 +394,12 @@ public class CloseCombatAttack:AbstractFact
 			
 			if(mmcToSMC.ContainsKey(mmc))
 			{
-				foreach(var smc in mmcToSMC[mmc].ToArray())
+				foreach(var smc in mmcToSMC[mmc])
 				{
-					RemoveSMCReferences(smc);
+					smcToMMC[smc]=null;
+					smcToKeyPair[smc].y=-1;
 				}
+				mmcToSMC.Remove(mmc);
 			}
 		}
 	}

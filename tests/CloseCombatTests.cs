@@ -152,6 +152,24 @@ public class CloseCombatTests {
 		}
 	}
 
+	// A close combat saved and loaded in its phase: before the leader is assigned to the squad, and after the squad,
+	// reduced to a half squad, left the combat with the leader assigned to it.
+	[Fact]
+	public void ACloseCombatSavedInItsPhaseLoadsBack() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(TO_CLOSE_COMBAT);
+			string printed = play.Run("SaveMatchAs cc", "click Exit Play", "click Play Match", "click Hotseat", "click cc", "click Load");
+			Assert.Contains("Assigned SMC to MMC", play.Run("DeselectAll", "SelectHex 4 2", "AssignSMCToCCMMC 26 4 2"));
+			play.Run("click Lock Leader", "click Close Combat", "click Switch Player", "DeselectAll", "SelectHex 4 2", "SetRandomSeed 1");
+			Assert.Contains("Against Unit #2 +0 DRM = 4 \nPartial kill/CR", play.Run("click Close Combat"));
+			printed += play.Run("SaveMatchAs cc", "click Exit Play", "click Play Match", "click Hotseat", "click cc", "click Load", "DeselectAll", "SelectHex 4 2");
+			Assert.DoesNotContain("Error", printed);
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			Assert.Null(cc.smcToMMC[(SMC)U(play, 4)]);
+		}
+	}
+
 	[Fact]
 	public void ASideWithAmbushStatusWithdrawsFromTheCloseCombat() {
 		using (Play play = new Play()) {
