@@ -126,7 +126,7 @@
             if (mcr.resultingUnitOfCR != null)
             {
                 unitsReduced++;
-                resultingUnits.Add(mcr.unit);
+                resultingUnits.Add(mcr.resultingUnitOfCR);
             }
             return mcr;
         }

@@ -73,6 +73,18 @@ public class FireTests {
 		}
 	}
 
+	// A moving squad that a morale check's original DR 12 reduces stays in the moving stack as the half squad.
+	[Fact]
+	public void ASquadReducedByItsMoraleCheckInFirstFireStaysInTheMovingStack() {
+		using (Play play = PrepFire()) {
+			string printed = play.Run("EndPhase", "DeselectAll", "SelectCounter 3", "SelectHex 3 2", "Move", "click Switch Player",
+				"DeselectAll", "SelectCounter 6", "SelectCounter 8", "SelectCounter 9", "SelectHex 3 2", "SetRandomSeed 46", "FirstFire");
+			Assert.Contains("Infantry # 3 performs Morale Check +1, originalDR of 12, finalDR 13", printed);
+			Assert.Contains("Squad reduced to Half Squad by CR\nUnit # 16 breaks", printed);
+			Assert.Equal(new[] { 16 }, play.ww2t.scenario.GetLastMovingStackAtHex(play.ww2t.map.GetHex(3, 2)).GetUnits().Select(u => u.id));
+		}
+	}
+
 	[Fact]
 	public void TheDefenderFinalFiresOnceAndUnitsThatFirstFiredOnlyAtAdjacentUnits() {
 		using (Play play = PrepFire()) {
