@@ -428,8 +428,9 @@ public class FireAttackResolution {
 				
 				SortedList<int, int> index = ww2t.dice.RandomSelection(affectedUnits.Count);
 				int previousKey = 0;
+				int eliminatedBefore = unitsEliminated;
 				foreach(KeyValuePair<int, int> pair in index) {
-					if(unitsEliminated >= iftResult.number && pair.Key < previousKey) {
+					if(unitsEliminated - eliminatedBefore >= iftResult.number && pair.Key < previousKey) {
 						break;
 					}
 					previousKey = pair.Key;

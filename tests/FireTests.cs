@@ -224,20 +224,23 @@ public class FireTests {
 		}
 	}
 
-	// A KIA result eliminates the units picked; a broken half squad that is not picked is reduced, that is eliminated.
-	[Fact]
-	public void AKIAResultEliminatesABrokenHalfSquadThatIsNotPicked() {
+	// A placed DC's KIA result on squad 7 and two half squads, 31 and 32, broken or concealed. Each group of a location eliminates
+	// as many units as its own result says; a broken half squad that is not picked is reduced, that is eliminated.
+	[Theory]
+	[InlineData("isBroken", 1, "KIA/2 30 FP (30) Units #31 #32 #7", "Half Squad killed by CR", "KIA 3 CR 0 Broken 0 Pinned 0")]
+	[InlineData("isConcealed", 76, "KIA/4 30 FP (30) Units #7  \nKIA/2 12 FP (15) ?Units #31 #32", "Unit #31(HalfSquad 2-4-7) killed in action", "KIA 3 CR 0 Broken 0 Pinned 0")]
+	public void AKIAResultEliminatesTheUnitsPickedAndABrokenHalfSquadThatIsNot(string state, int seed, string result, string effect, string counts) {
 		string halfSquad = "<Counter xsi:type=\"HalfSquad\"><id>31</id><locationID>26</locationID><nationality>Russian</nationality><owner>scenarioDefender</owner>"
 			+ "<setupCondition><turn>0</turn><phase>0</phase><setupAreaID>1</setupAreaID></setupCondition><morale>7</morale><brokenMorale>7</brokenMorale>"
-			+ "<isBroken>true</isBroken><clazz>1</clazz><variant>447</variant><fp>2</fp><range>4</range></Counter>\n";
+			+ "<" + state + ">true</" + state + "><clazz>1</clazz><variant>447</variant><fp>2</fp><range>4</range></Counter>\n";
 		using (Play play = PrepFire(SW("DemolitionCharge", 30, 15, "German", "scenarioAttacker", 30, 0, 3) + halfSquad + halfSquad.Replace("<id>31<", "<id>32<"))) {
 			play.Run("EndPhase", "DeselectAll", "SelectCounter 3", "SelectCounter 30", "SelectHex 3 2", "Move", "click Switch Player",
 				"Pass", "click Switch Player", "DeselectAll", "SelectCounter 3", "SelectCounter 30", "SelectLocation 26", "PlaceDC",
 				"click Switch Player", "Pass", "click Switch Player", "EndPhase", "click Switch Player", "EndPhase", "click Switch Player");
-			string printed = play.Run("DeselectAll", "SelectCounter 30", "SetRandomSeed 1", "click Resolve Placed Demolition Charge");
-			Assert.Contains("KIA/2 30 FP (30) Units #31 #32 #7", printed);
-			Assert.Contains("Half Squad killed by CR", printed);
-			Assert.Contains("KIA 3 CR 0 Broken 0 Pinned 0", printed);
+			string printed = play.Run("DeselectAll", "SelectCounter 30", "SetRandomSeed " + seed, "click Resolve Placed Demolition Charge");
+			Assert.Contains(result, printed);
+			Assert.Contains(effect, printed);
+			Assert.Contains(counts, printed);
 			Assert.DoesNotContain("Error", printed);
 			Assert.Null(C<Unit>(play, 7) ?? C<Unit>(play, 31) ?? C<Unit>(play, 32));
 		}
