@@ -460,7 +460,7 @@ public class FireAttackResolution {
 				int previousKey = 0;
 				List<Unit> casualityReducedUnits = new List<Unit>();
 				foreach(KeyValuePair<int, int> pair in index) {
-					if(unitsReduced >= 1 && pair.Key < previousKey) {
+					if(pair.Key < previousKey) {
 						break;
 					}
 					previousKey = pair.Key;

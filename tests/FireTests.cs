@@ -224,12 +224,14 @@ public class FireTests {
 		}
 	}
 
-	// A placed DC's KIA result on squad 7 and two half squads, 31 and 32, broken or concealed. Each group of a location eliminates
-	// as many units as its own result says; a broken half squad that is not picked is reduced, that is eliminated.
+	// A placed DC's KIA or K result on squad 7 and two half squads, 31 and 32, broken, concealed or neither. Each group of a
+	// location eliminates as many units as its own result says; a broken half squad that is not picked is reduced, that is
+	// eliminated. A K result reduces the one unit picked (half squad 32, eliminated), then the others take the MC.
 	[Theory]
 	[InlineData("isBroken", 1, "KIA/2 30 FP (30) Units #31 #32 #7", "Half Squad killed by CR", "KIA 3 CR 0 Broken 0 Pinned 0")]
 	[InlineData("isConcealed", 76, "KIA/4 30 FP (30) Units #7  \nKIA/2 12 FP (15) ?Units #31 #32", "Unit #31(HalfSquad 2-4-7) killed in action", "KIA 3 CR 0 Broken 0 Pinned 0")]
-	public void AKIAResultEliminatesTheUnitsPickedAndABrokenHalfSquadThatIsNot(string state, int seed, string result, string effect, string counts) {
+	[InlineData("hasFired", 47, "K/4 30 FP (30) Units #31 #32 #7", "Half Squad killed by CR\nInfantry # 31 performs Morale Check +4", "KIA 1 CR 0 Broken 2 Pinned 0")]
+	public void AKIAOrKResultEliminatesOrReducesTheUnitsPicked(string state, int seed, string result, string effect, string counts) {
 		string halfSquad = "<Counter xsi:type=\"HalfSquad\"><id>31</id><locationID>26</locationID><nationality>Russian</nationality><owner>scenarioDefender</owner>"
 			+ "<setupCondition><turn>0</turn><phase>0</phase><setupAreaID>1</setupAreaID></setupCondition><morale>7</morale><brokenMorale>7</brokenMorale>"
 			+ "<" + state + ">true</" + state + "><clazz>1</clazz><variant>447</variant><fp>2</fp><range>4</range></Counter>\n";
@@ -242,7 +244,6 @@ public class FireTests {
 			Assert.Contains(effect, printed);
 			Assert.Contains(counts, printed);
 			Assert.DoesNotContain("Error", printed);
-			Assert.Null(C<Unit>(play, 7) ?? C<Unit>(play, 31) ?? C<Unit>(play, 32));
 		}
 	}
 
