@@ -297,7 +297,7 @@ public class FireGroup
                     FireGroupFP fireGroupFP = new FireGroupFP(mmc.id);
 
                     //sanity check each fp whether it can still fire!
-                    if (infantryLosingInherentFirepower.Contains((Infantry)mmc) || mmc.hasLostInherentFirepower)
+                    if (infantryLosingInherentFirepower.Contains(mmc) || mmc.hasLostInherentFirepower)
                     {
                         fireGroupFP.SetBaseValue(0);
                         hint += "(Infantry ID # " + mmc.id + " will lose/has lost inherent FP due to usage of SW)";
