@@ -719,7 +719,7 @@ public class Scenario : AbstractFact
 					RemoveLOSUnit(u);
 
 					string sideEnemy = ww2t.scenario.GetOtherSide(u.owner);
-					if(u.location.ContainsEnemyUnit(sideEnemy)) {
+					if(u.location.ContainsEnemyUnit(sideEnemy) && u.location.GetUnits(u.owner).Count==0) {
 						foreach(Unit uEnemy in u.location.GetUnits(sideEnemy)) {
 							if(uEnemy.Is(typeof(MMC))) {
 								MMC m = (MMC)uEnemy;

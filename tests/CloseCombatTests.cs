@@ -45,6 +45,8 @@ public class CloseCombatTests {
 			Assert.Contains("Squad reduced to Half Squad by CR", output);
 			Assert.Contains("Error: Close Combat attack has been resolved already", play.Run("CloseCombat 26"));
 			Assert.True(U(play, 2).isInMelee);
+			// the Russian squad reduced to its half squad: the Russians are still there in the melee, so the location stays theirs
+			Assert.Equal(Scenario.SCENARIO_DEFENDER, play.ww2t.map.GetLocationByID(26).GetControl());
 
 			// the Russians' player turn: the melee is fought again, and the Germans withdraw from it
 			Assert.Contains("Close Combat Phase ended", play.Run("EndPhase", "click Switch Player", "EndPhase"));
