@@ -178,17 +178,17 @@ public class PerformSearchRule : AbstractPhaseRule
 
                 if (finalCRDR <= 1)
                 {
-                    List<Unit> downedUnits = new List<Unit>();
+                    List<Unit> searchingUnits = new List<Unit>(ww2tSearchEvent.GetMovingStack().GetUnits());
                     List<Unit> selectedUnits = ww2t.dice.RandomSelectUnits(ww2tSearchEvent.GetMovingStack().GetUnits());
 
                     foreach (Unit su in selectedUnits.ToArray())
                     {
                         Infantry revealed = su.CasualtyReduction(false);
                         if (revealed != null)
-                            downedUnits.Add(revealed);
+                            searchingUnits.Add(revealed);
                     }
 
-                    ww2tSearchEvent.GetMovingStack().SyncUnits(downedUnits);
+                    ww2tSearchEvent.GetMovingStack().SyncUnits(searchingUnits);
 
                     ViewEvent viewEvent = new ViewEvent(location);
                     viewEvent.AddLine();

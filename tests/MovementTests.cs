@@ -73,6 +73,23 @@ public class MovementTests {
 		}
 	}
 
+	// A search casualty reduces the searching unit picked (squad 2 to half squad 14); leader 4, not picked, stays in the moving stack
+	// and the defender's first fire at the stack attacks him too.
+	[Fact]
+	public void ASearchCasualtyLeavesTheSearchersNotPickedInTheMovingStack() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(TO_MOVEMENT);
+			string output = play.Run("DeselectAll", "SelectCounter 2", "SelectCounter 4", "SelectHex 3 2", "Move", "PassOtherPlayer",
+				"SetRandomSeed 23", "Search", "SelectHex 4 2", "PerformSearch");
+			Assert.Contains("Units CR  #2 \n", output);
+			Assert.Equal(new[] { 4, 14 }, play.ww2t.scenario.GetLastMovingStackAtHex(play.ww2t.map.GetHex(3, 2)).GetUnits().Select(u => u.id));
+			output = play.Run("click Switch Player", "DeselectAll", "SelectCounter 7", "SelectHex 3 2", "FirstFire");
+			Assert.Contains("Infantry # 4 performs Morale Check", output);
+			Assert.DoesNotContain("Error", output);
+		}
+	}
+
 	[Fact]
 	public void ABrokenUnitRoutsToALegalHexAndOneThatMustRoutButStaysIsEliminated() {
 		using (Play play = new Play()) {
