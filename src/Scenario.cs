@@ -465,13 +465,13 @@ public class Scenario : AbstractFact
 
 			for(int i=movingStacks.Count; i>0; i--) {
 				MovingStack ms = movingStacks[i-1];
-				msQ.hasSpentNonMovementMFOnly = ms.HasSpentNonMovementMFOnly();
-				msQ.movingStack = ms;
 				// Stacks that have ended move will end phase
 				if(ms.hasMoveEnded) {
 					i=0;
 					break;
 				}
+				msQ.hasSpentNonMovementMFOnly = ms.HasSpentNonMovementMFOnly();
+				msQ.movingStack = ms;
 
 				msQ.containsNewUnit = false;
 				List<Unit> stackInMoveUnits = ms.GetUnits();

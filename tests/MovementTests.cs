@@ -73,6 +73,20 @@ public class MovementTests {
 		}
 	}
 
+	// A squad that has only placed smoke moves on with a leader who joins it, also after another stack has moved in the phase.
+	[Fact]
+	public void ALeaderJoinsASquadThatHasOnlyPlacedSmokeAfterAnotherStackHasMoved() {
+		using (Play play = new Play()) {
+			play.Run(EMPTY_BUILDING);
+			play.Run(TO_MOVEMENT);
+			string output = play.Run("DeselectAll", "SelectCounter 2", "SelectHex 3 2", "Move", "PassOtherPlayer",
+				"DeselectAll", "SelectCounter 3", "SelectHex 3 2", "PlaceSmoke", "PassOtherPlayer", "SelectCounter 4", "SelectHex 3 1", "Move", "PassOtherPlayer");
+			Assert.Contains("Place Smoke (MF spent) German", output);
+			Assert.DoesNotContain("Error", output);
+			Assert.True(U(play, 3).locationID == 19 && U(play, 4).locationID == 19);
+		}
+	}
+
 	// A search casualty reduces the searching unit picked (squad 2 to half squad 14); leader 4, not picked, stays in the moving stack
 	// and the defender's first fire at the stack attacks him too.
 	[Fact]
