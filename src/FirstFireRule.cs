@@ -297,6 +297,7 @@ public class FirstFireRule : AbstractPhaseRule
 			List<SupportWeapon> mmgWithPossibleResultingFIT = new List<SupportWeapon>();
 			foreach (SupportWeapon sw in fireGroup.sws)
 			{
+				movingStack.FiredUponBy(sw);
 				sw.isPossessedByInfantry.UseSupportWeapon(sw);
 				this.fireAttack.CheckForMalfunctionedSupportWeapon(sw);
 				

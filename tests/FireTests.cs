@@ -67,6 +67,9 @@ public class FireTests {
 			Assert.Contains("Unit # 13 breaks", printed);
 			Assert.Equal(2f, play.ww2t.map.GetLocationByID(20).GetResidualFirepower().fp);
 			Assert.Contains("Error: Defensive First Fire is not allowed more often than MF spent in that location by ATTACKER", play.Run("FirstFire"));
+			// the LMG that fired with the squad fires no more than the squad
+			Assert.Contains("Error: Defensive First Fire is not allowed more often than MF spent in that location by ATTACKER",
+				play.Run("DeselectAll", "SelectCounter 9", "SelectHex 3 2", "FirstFire"));
 			printed = play.Run(TO_DEFENSIVE_FIRE.Take(7).ToArray());
 			Assert.Contains("Residual FP NONE/0 \n2 FP DR (6,3), 9 -2 DRM =  7", printed);
 			Assert.Equal(20, C<Unit>(play, 14).locationID);
