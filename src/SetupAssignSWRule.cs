@@ -24,7 +24,7 @@ public class SetupAssignSWRule : AbstractPhaseRule
         {
             return false;
         }
-        return true;
+        return base.IsAnyEventBlocking();
     }
 
     public override bool Test_UI(string actor)
@@ -84,6 +84,13 @@ public class SetupAssignSWRule : AbstractPhaseRule
                 if (playerCounter.Is(typeof(SupportWeapon)))
                 {
                     SupportWeapon sw = (SupportWeapon)playerCounter;
+                    if (ww2t.scenarioPlayer.GetCurrentPhase() != ww2t.scenarioPlayer.setupPhase
+                        && playerCounter.IsOnboard())
+                    {
+                        tooltip = Tooltip.TOOLTIP_SETUP_ONBOARD;
+                        canDo = false;
+                        break;
+                    }
 
                     if (setupArea == null)
                     {

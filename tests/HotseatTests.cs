@@ -134,6 +134,28 @@ public class HotseatTests {
 		}
 	}
 
+	// Squads 40, 42 and squad 40's LMG 41 wait offboard (hex 0 2): in the Rally phase the LMG goes to squad 42, not an onboard one.
+	[Fact]
+	public void InTheRallyPhaseAnOffboardSquadIsAssignedAnOffboardSupportWeapon() {
+		using (Play play = new Play()) {
+			string scenario = Path.Combine(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], "TestScenario");
+			string text = File.ReadAllText(scenario);
+			string squad = text.Substring(text.IndexOf("<Counter xsi:type=\"Squad\">"));
+			squad = squad.Substring(0, squad.IndexOf("</Counter>") + 10).Replace("<locationID>14</locationID>", "<locationID>2</locationID>");
+			string lmg = text.Substring(text.IndexOf("<Counter xsi:type=\"LightMachineGun\">"));
+			lmg = lmg.Substring(0, lmg.IndexOf("</Counter>") + 10).Replace("<id>5</id>", "<id>41</id>").Replace("<locationID>14</locationID>", "<locationID>2</locationID>");
+			File.WriteAllText(scenario, text.Replace("  </counters>", squad.Replace("<id>2</id>", "<id>40</id>") + squad.Replace("<id>2</id>", "<id>42</id>")
+				+ lmg.Replace("<isPossessedBy>2</isPossessedBy>", "<isPossessedBy>40</isPossessedBy>") + "  </counters>"));
+			play.Run(START);
+			play.Run(SETUP);
+			play.Run(END_SETUP);
+			Assert.Contains("Error: Onboard unit cannot change setup", play.Run("DeselectAll", "SelectCounter 42", "SelectCounter 5", "SetupAssignSW"));
+			Assert.Contains("SWs assigned", play.Run("DeselectAll", "SelectCounter 42", "SelectCounter 41", "click Setup Assign Support Weapon"));
+			Assert.Equal(42, ((SupportWeapon)C(play, 41)).isPossessedBy);
+			Assert.Equal(4, ((SupportWeapon)C(play, 5)).isPossessedBy);
+		}
+	}
+
 	[Fact]
 	public void ASelfRallyTakesOneUnitAndOnlyAFieldPromotionUsesTheAttackersOne() {
 		using (Play play = new Play()) {
