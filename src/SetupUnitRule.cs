@@ -103,11 +103,11 @@ public class SetupUnitRule : AbstractPhaseRule
                 }
             }
             addConcealmentPoint = false;
-            if (canDo)
+            if (canDo && containsConcealed)
             {
                 foreach (Unit unit in location.GetUnits(actor))
                 {
-                    if (unit.IsConcealed())
+                    if (units.IndexOf(unit) == -1 && unit.IsConcealed())
                     {
                         addConcealmentPoint = true;
                         break;

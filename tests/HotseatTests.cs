@@ -40,6 +40,11 @@ public class HotseatTests {
 			Assert.Equal(27, C(play, 8).locationID);
 			output += play.Run("DeselectAll", "SelectCounter 8", "SelectLocation 48", "SetupUnit");
 			Assert.Equal(0, ((SetupArea)C(play, 1)).concealmentPoints);
+			// the concealed stack set up again where it is, or joined by an unconcealed unit, gives no point back
+			output += play.Run("DeselectAll", "SelectCounter 6", "SelectCounter 8", "SelectLocation 48", "SetupUnit",
+				"DeselectAll", "SelectCounter 7", "SelectLocation 48", "SetupUnit", "SelectHex 4 2", "SetupUnit");
+			Assert.Equal(0, ((SetupArea)C(play, 1)).concealmentPoints);
+			Assert.Equal(26, C(play, 7).locationID);
 			output += play.Run(SETUP.Skip(16).ToArray());
 			Assert.Contains("Error: You are currently not the active player", play.Run("EndPhase"));
 			Assert.False(play.ww2t.scenario.attackerHasEndedPhase);
