@@ -30,7 +30,7 @@ public class Sniper : PlayerCounter {
 
 
 	public void KillInAction() {
-		if (owner == ww2t.scenario.attacker) {
+		if (owner == Scenario.SCENARIO_ATTACKER) {
 			ww2t.scenario.sanAttacker--;
 		} else {
 			ww2t.scenario.sanDefender--;

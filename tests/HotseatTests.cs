@@ -84,6 +84,24 @@ public class HotseatTests {
 		}
 	}
 
+	// In the second player turn (the Russian attacks) the Russian sniper kills the German one: the German SAN goes down.
+	[Fact]
+	public void ASniperKilledInTheOtherSidesPlayerTurnLowersTheSANOfItsOwnSide() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			for (int i = 0; i < 7; i++) {
+				play.Run("EndPhase", "click Switch Player", "EndPhase", "click Switch Player");
+			}
+			string output = play.Run("EndPhase", "click Switch Player", "DeselectAll", "SelectCounter 7", "SelectHex 2 2", "SetRandomSeed 25", "PrepFire");
+			Assert.Equal(Scenario.SCENARIO_DEFENDER, play.ww2t.scenario.attacker);
+			Assert.Contains("Effective Sniper Attack by Russian", output);
+			output = play.Run("SetRandomSeed 3", "click Target Sniper");
+			Assert.Contains("Enemy Sniper Killed In Action, SAN -1", output);
+			Assert.Equal(1, play.ww2t.scenario.sanAttacker);
+			Assert.Equal(2, play.ww2t.scenario.sanDefender);
+		}
+	}
+
 	[Fact]
 	public void TheAttackerRalliesAndDeploysThenBothEndTheRallyPhase() {
 		using (Play play = new Play()) {
