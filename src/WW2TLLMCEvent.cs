@@ -26,7 +26,8 @@ public class WW2TLLMCEvent : WW2TEvent
     public override void IsInitialized()
     {
         base.IsInitialized();
-        leader = (Leader)ww2t.scenario.GetCounterByID(leaderID);
+        leader = (Leader)ww2t.scenario.GetUnitKIAOrNotByID(leaderID);
+        location = ww2t.map.GetLocationByID(leader.locationID);
         hasBeenDisplayed = false;
     }
 
@@ -41,7 +42,7 @@ public class WW2TLLMCEvent : WW2TEvent
         List<Unit> enemyUnits = new List<Unit>();
         if (ww2t.scenario.phaseName == Scenario.PHASE_NAME_MOVEMENT && leader.owner == ww2t.scenario.attacker && leader.hasMoved)
         {
-            MovingStack movingStack = ww2t.scenario.GetLastMovingStackAtLocation(leader.location);
+            MovingStack movingStack = ww2t.scenario.GetLastMovingStackAtLocation(location);
             if (movingStack != null)
             {
                 enemyUnits = movingStack.GetUnits();
@@ -49,7 +50,7 @@ public class WW2TLLMCEvent : WW2TEvent
         }
         else
         {
-            enemyUnits = leader.location.GetUnits(leader.owner);
+            enemyUnits = location.GetUnits(leader.owner);
         }
         foreach (Unit unit in enemyUnits)
         {
@@ -61,7 +62,7 @@ public class WW2TLLMCEvent : WW2TEvent
         int mcDrm = (leader.GetLeadershipDRM() < 0) ? Mathf.Abs(leader.GetLeadershipDRM()) : 0;
         MoraleCheck moraleCheck = new MoraleCheck(sourceUnits, mcDrm, false);
 
-        ViewEvent viewEvent = new ViewEvent(leader.location);
+        ViewEvent viewEvent = new ViewEvent(location);
         viewEvent.AddLine();
         viewEvent.AddValue("LLMC");
         viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(leader.owner), Color.blue);

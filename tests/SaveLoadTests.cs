@@ -60,6 +60,22 @@ public class SaveLoadTests {
 		}
 	}
 
+	// A leader killed by first fire leaves his leader loss morale check waiting behind the move's event; saved and loaded, it comes.
+	[Fact]
+	public void AMatchSavedWithTheLeaderLossMoraleCheckOfAKilledLeaderPendingGoesOnAfterLoading() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run(RALLY_TO_PREP_FIRE);
+			string output = play.Run("click Switch Player", "EndPhase", "DeselectAll", "SelectCounter 13", "SelectCounter 4", "SelectHex 3 2", "Move",
+				"click Switch Player", "DeselectAll", "SelectCounter 6", "SelectCounter 8", "SelectCounter 9", "SelectHex 3 2", "SetRandomSeed 3", "FirstFire");
+			Assert.Contains("Unit #4(Leader 8--1) killed in action", output);
+			Assert.IsType<WW2TLLMCEvent>(play.ww2t.scenario.GetEventQueue().Last());
+			output = play.Run("click Save Match") + Load(play, "TestMatch", "Load") + play.Run("click Switch Player", "Pass");
+			Assert.Contains("LLMC by German", output);
+			Assert.DoesNotContain("Error", output);
+		}
+	}
+
 	// The log's first line restores the dice of the match it was written in, so no SetRandomSeed is typed here.
 	[Fact]
 	public void ALogReplayedInAFreshRunReachesTheSameStateWithTheSameDice() {
