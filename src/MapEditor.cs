@@ -456,19 +456,13 @@ public class MapEditor : AbstractFact
         }
 
         // all terrain types need to be updated
-        for (int col = 0; col < dimX; col++)
+        foreach (Terrain2D t in ww2t.map.terrains)
         {
-            for (int row = 0; row < dimY; row++)
+            if (t.Is(typeof(Building)))
             {
-                foreach (Location l in newHex[col * dimY + row].locations)
-                {
-                    if (l.terrain.Is(typeof(Building)))
-                    {
-                        Building building = (Building)l.terrain;
-                        building.worldPosX = building.worldPosX + X_DISTANCE * Map.SCALE;
-                        building.worldPosY = building.worldPosY - Y_DISTANCE / 2 * Map.SCALE;
-                    }
-                }
+                Building building = (Building)t;
+                building.worldPosX = building.worldPosX + X_DISTANCE * Map.SCALE;
+                building.worldPosY = building.worldPosY - Y_DISTANCE / 2 * Map.SCALE;
             }
         }
 

@@ -126,4 +126,18 @@ public class MapEditorTests {
 			Assert.IsType<OpenGround>(map.GetHex(0, 0).GetTerrain());
 		}
 	}
+
+	// A column added on the left moves a building of two hexes and two levels once, with its hexes: it stays drawn on its first hex.
+	[Fact]
+	public void AColumnAddedOnTheLeftMovesABuildingOnceWithItsHexes() {
+		using (Play play = new Play()) {
+			string printed = play.Run("click Edit Map", "NewMap 6 5", "SelectHex 2 2", "AddStoneBuilding 2 0 0 1", "SelectHex 2 2", "AddLocation center 1 1",
+				"AddHexColumnLeft", "SaveMapAs Moved", "CloseMap", "LoadMap Moved");
+			Assert.DoesNotContain("Error", printed);
+			Hex first = play.ww2t.map.GetHex(3, 2);
+			Building building = (Building) first.GetTerrain();
+			Assert.Equal(first.worldPos.x, building.worldPosX, 3);
+			Assert.Equal(first.worldPos.y, building.worldPosY, 3);
+		}
+	}
 }
