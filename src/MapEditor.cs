@@ -84,6 +84,7 @@ public class MapEditor : AbstractFact
 
     public void Command_SaveMapAs(string actor, string filename)
     {
+        this.fileNameMapLoaded = filename;
         ww2t.map.Save(filename);
     }
     public void Command_TestLOS(string actor, string locationFromID, string locationToID)

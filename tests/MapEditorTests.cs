@@ -22,6 +22,19 @@ public class MapEditorTests {
 		}
 	}
 
+	// After Save As, Save writes to the new file and leaves the loaded one as it was.
+	[Fact]
+	public void SaveAfterSaveAsWritesToTheNewName() {
+		using (Play play = new Play()) {
+			play.Run("click Edit Map", "NewMap 6 5", "SaveMapAs First", "CloseMap", "LoadMap First");
+			string first = play.File(Game.CONFIG_DIR_MAPS, "First");
+			string printed = play.Run("SaveMapAs Second", "SelectHex 1 1", "AddWood 0 0", "SaveMap");
+			Assert.DoesNotContain("Error", printed);
+			Assert.Equal(first, play.File(Game.CONFIG_DIR_MAPS, "First"));
+			Assert.Contains("Wood", play.File(Game.CONFIG_DIR_MAPS, "Second"));
+		}
+	}
+
 	// Removing a building's upper location leaves its ground location as it was, saved and loaded back.
 	[Fact]
 	public void RemovingAnUpperLocationLeavesTheGroundOne() {
