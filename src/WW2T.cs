@@ -289,6 +289,10 @@ public class WW2T : AbstractFact {
 
   // %%%%% Log file %%%%%
   public void StartLogFile(string fileName) {
+    if (isLogReadFromDisk) {
+      vM.Log("A log is currently read from disk, wait until it is read", Game.LOG_TYPE_ERROR);
+      return;
+    }
     logWriter = new StreamWriter(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], fileName));
     logWriter.AutoFlush = true;
     LogToDisk(CommandLine(DONT_INCREASE_COMMAND_INDEX, ACTOR_ENGINE, "SetRandomSeed", true, false, false, new object[] { UnityEngine.Random.seed }));
@@ -315,6 +319,10 @@ public class WW2T : AbstractFact {
     string path = Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], fileName);
     if (!File.Exists(path)) {
       vM.Log("Log file not found: " + fileName, Game.LOG_TYPE_ERROR);
+      return;
+    }
+    if (isLogReadFromDisk) {
+      vM.Log("A log is currently read from disk, wait until it is read", Game.LOG_TYPE_ERROR);
       return;
     }
     isLogReadFromDisk = true;

@@ -103,6 +103,21 @@ public class SaveLoadTests {
 		}
 	}
 
+	// A log command typed and refused while the log is written stays in the log; replayed, it is refused again, so the
+	// replay neither reads the log once more (and so on without end) nor writes a log over it.
+	[Fact]
+	public void ALogWithRefusedLogCommandsInItIsReplayedOnceAndKept() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP.Take(4).ToArray());
+			play.Run("WriteLogFile one", "ReadLogFile one", "WriteLogFile one", "StopLogFile");
+			string log = play.File(Game.CONFIG_DIR_LOG, "one");
+			string replayed = play.Run(new[] { "ReadLogFile one" }.Concat(Enumerable.Repeat("", 20)).ToArray());
+			Assert.Single(replayed.Split('\n'), l => l == "Log file read");
+			Assert.False(play.ww2t.isLogReadFromDisk);
+			Assert.Equal(log, play.File(Game.CONFIG_DIR_LOG, "one"));
+		}
+	}
+
 	[Fact]
 	public void AnEmptyNameAMissingLogAndReadingOrWritingWhileWritingAreRefused() {
 		using (Play play = new Play()) {
