@@ -54,7 +54,7 @@ public class FileExplorerInput : MonoBehaviour, InputInterface {
             case FileExplorerView.BUTTON_SAVE_MATCH_AS:
                 if (filename != string.Empty) {
                     iM.ww2t.game.vM.fileInspector.SetActive(false);
-                    iM.ww2t.Do(iM.ww2t.guiActor, "SaveMatchAs", new object[]{ filename }, DONT_LOG, Net.DONT_SEND_OVER_NETWORK, true);
+                    iM.ww2t.Do(WW2T.ACTOR_ENGINE, "SaveMatchAs", new object[]{ filename }, DONT_LOG, true, true);
                     }
                 break;
             }

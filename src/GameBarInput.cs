@@ -64,7 +64,7 @@ public class GameBarInput : MonoBehaviour, InputInterface {
                 iM.ww2t.Do(iM.ww2t.guiActor, "StopLogFile", null, DONT_LOG, Net.DONT_SEND_OVER_NETWORK, true);
                 break;
             case GameBarView.BUTTON_SAVE_MATCH:
-                iM.ww2t.Do(iM.ww2t.guiActor, "SaveMatch", null, DONT_LOG, Net.DONT_SEND_OVER_NETWORK, true);
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "SaveMatch", null, DONT_LOG, true, true);
                 break;
             case GameBarView.BUTTON_SAVE_MATCH_AS:
                 iM.ww2t.game.vM.fileInspector.SetActive(true);
