@@ -247,6 +247,7 @@ StartMatchInternal(randomSeed, m, otherPlayersScenarioMD5, otherPlayersGameVersi
 				this.fromAutosaveChoice = fromAutosave == "true" ? true : false;
 			}
 		} else if (masterOrClient == MULTIPLAYER_ROLE_CLIENT) {
+			masterOrClientChoice = MULTIPLAYER_ROLE_CLIENT;
 			multiPlayerChoice = Scenario.MULTIPLAYER_TYPE_LAN;
 			syncScenarioWithMaster = syncScenarioWithMaster_ == "true" ? true : false;
 			ww2t.game.net.StartReceivingIP(password);

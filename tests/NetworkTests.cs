@@ -114,6 +114,10 @@ public class NetworkTests : IDisposable {
 	[Fact]
 	public void ALANClientStopsListeningAtExitPlay() {
 		using (Play play = new Play()) {
+			// a host's choice given up: the client plays as the client
+			play.Run("click Play Match", "click LAN (Host)", "click Cancel", "click LAN (Client)");
+			Assert.Equal(ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, play.ww2t.scenarioPlayer.masterOrClientChoice);
+			play.Run("click Exit Play");
 			for (int i = 0; i < 50; i++) {
 				Assert.Contains("Network stopped", play.Run("click Play Match", "click LAN (Client)", "click Exit Play"));
 			}
