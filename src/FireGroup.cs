@@ -684,6 +684,11 @@ public class FireGroup
                 }
             }
         }
+        else
+        {
+            tooltip = Tooltip.TOOLTIP_FIRE_RANGE;
+            canDo = false;
+        }
     }
 
     void SetMMCFirepower(FireGroupFP fireGroupFP, ref bool canDo, ref string tooltip, MMC mmc
@@ -800,6 +805,11 @@ public class FireGroup
                     }
                 }
             }
+        }
+        else
+        {
+            tooltip = Tooltip.TOOLTIP_FIRE_RANGE;
+            canDo = false;
         }
     }
 

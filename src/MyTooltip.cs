@@ -267,6 +267,7 @@ public class Tooltip {
     public static string TOOLTIP_SUBSEQUENT_FIRST_FIRE_KNOWN_ENEMY = "Subsequent First Fire must be directed at closest Known enemy Unit";
     public static string TOOLTIP_DEFENDER_UNIT_HAS_NOT_FINAL_FIRED = "Defender Unit that has not Final Fired yet cannot Final Protective Fire";
     public static string TOOLTIP_FINAL_PROTECTIVE_FIRE_RANGE = "Final Protective Fire is limited to same hex or ADJACENT ATTACKER units";
+    public static string TOOLTIP_FIRE_RANGE = "Units and Support Weapons can attack only up to twice their normal range";
     public static string TOOLTIP_FLAMETHROWER_LEVELS = "Flamethrower can not attack against locations > 2 level difference";
     public static string TOOLTIP_DC_FIRE_ATTACK = "DC cannot be used in Fire Attack, use Throw DC";
     public static string TOOLTIP_FIRE_GROUP_LOCATIONS_ADJACENT = "All Locations of a Fire Group must be ADJACENT";

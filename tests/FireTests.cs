@@ -291,4 +291,16 @@ public class FireTests {
 			Assert.True(C<SupportWeapon>(play, 31).coveredArc.IsValid(play.ww2t.map.GetLocationByID(20)));
 		}
 	}
+
+	// A unit or support weapon attacks no farther than twice its range: the flamethrower (range 1) of squad 3 at 2 2 does
+	// not reach the building at 5 2, three hexes away.
+	[Fact]
+	public void AFlamethrowerDoesNotAttackBeyondTwiceItsRange() {
+		using (Play play = PrepFire(SW("Flamethrower", 30, 15, "German", "scenarioAttacker", 24, 0, 3).Replace("<range>10<", "<range>1<"))) {
+			string printed = play.Run("SelectCounter 30", "SelectLocation 48", "SetRandomSeed 1", "PrepFire");
+			Assert.Contains("Error: Units and Support Weapons can attack only up to twice their normal range", printed);
+			Assert.False(C<Unit>(play, 6).isBroken || C<Unit>(play, 8).isBroken);
+			Assert.False(C<SupportWeapon>(play, 30).hasPrepFired);
+		}
+	}
 }
