@@ -540,6 +540,10 @@ public class CloseCombatAttack:AbstractFact
 			var dFP=0.0f;
 			
 			var aGroup=attackerGroups[i];
+			if(i>defenderGroups.Count-1)
+			{
+				aGroup.isAttacking=false;
+			}
 			if(aGroup.isAttacking)
 			{
 				aFP=GetFPOfCloseCombatAttackGroup(aGroup,true);

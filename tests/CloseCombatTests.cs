@@ -154,6 +154,23 @@ public class CloseCombatTests {
 		}
 	}
 
+	// A row of the other side left empty goes, and the row across from it, set to attack it, attacks no more.
+	[Fact]
+	public void TheRowAcrossFromARowLeftEmptyNoLongerAttacks() {
+		using (Play play = new Play()) {
+			// the Russian leader 8 set up with squad 7
+			play.Run(Play.SET_UP.Where(l => l != "SelectCounter 8").SelectMany(l => l == "SelectCounter 7" ? new[] { l, "SelectCounter 8" } : new[] { l }).ToArray());
+			play.Run(TO_CLOSE_COMBAT);
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			play.Run("DeselectAll", "SelectHex 4 2", "AssignUnitToCCGroup 26 1 4", "AssignUnitToCCGroup 26 1 8", "SwitchCCAttackMode 4 2 center 1");
+			Assert.True(cc.attackerGroupsOfAttacker[1].isAttacking);
+			Assert.Contains("Assigned Unit to Group", play.Run("AssignUnitToCCGroup 26 0 8"));
+			Assert.False(cc.attackerGroupsOfAttacker[1].isAttacking);
+			play.Run("click Lock Leader", "click Close Combat", "click Switch Player", "DeselectAll", "SelectHex 4 2", "click Lock Leader");
+			Assert.Contains("Group # 1 is not attacking", play.Run("click Close Combat"));
+		}
+	}
+
 	// A close combat saved and loaded in its phase: before the leader is assigned to the squad, and after the squad,
 	// reduced to a half squad, left the combat with the leader assigned to it.
 	[Fact]
