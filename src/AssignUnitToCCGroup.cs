@@ -69,13 +69,10 @@ public class AssignUnitToCCGroupRule : AbstractPhaseRule
 					tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC;
 					canDo = false;
 				}
-				else if(!u.Is(typeof(SMC)))
+				else if(!u.Is(typeof(SMC)) && (!ccA.attackerSMCLocked || !ccA.defenderSMCLocked))
 				{
-					if (!ccA.attackerSMCLocked || !ccA.defenderSMCLocked)
-					{
-						tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED;
-						canDo = false;
-					}
+					tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED;
+					canDo = false;
 				} else
 				{
 					bool rowExists = true;

@@ -13,6 +13,10 @@ public class CloseCombatTests {
 		"EndPhase", "click Switch Player", "EndPhase", "click Switch Player", "EndPhase", "EndPhase", "click Switch Player", "EndPhase", "click Switch Player",
 		"DeselectAll", "SelectCounter 2", "SelectCounter 4", "SelectCounter 5", "SelectHex 4 2", "Advance", "EndPhase" };
 
+	// Play.SET_UP, the Russian leader 8 set up with squad 7 in 4 2.
+	private static readonly string[] SET_UP_LEADER_8_WITH_SQUAD_7 =
+		Play.SET_UP.Where(l => l != "SelectCounter 8").SelectMany(l => l == "SelectCounter 7" ? new[] { l, "SelectCounter 8" } : new[] { l }).ToArray();
+
 	private static string[] Repeat(int n, params string[] lines) {
 		return Enumerable.Repeat(lines, n).SelectMany(l => l).ToArray();
 	}
@@ -158,8 +162,7 @@ public class CloseCombatTests {
 	[Fact]
 	public void TheRowAcrossFromARowLeftEmptyNoLongerAttacks() {
 		using (Play play = new Play()) {
-			// the Russian leader 8 set up with squad 7
-			play.Run(Play.SET_UP.Where(l => l != "SelectCounter 8").SelectMany(l => l == "SelectCounter 7" ? new[] { l, "SelectCounter 8" } : new[] { l }).ToArray());
+			play.Run(SET_UP_LEADER_8_WITH_SQUAD_7);
 			play.Run(TO_CLOSE_COMBAT);
 			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
 			play.Run("DeselectAll", "SelectHex 4 2", "AssignUnitToCCGroup 26 1 4", "AssignUnitToCCGroup 26 1 8", "SwitchCCAttackMode 4 2 center 1");
@@ -168,6 +171,21 @@ public class CloseCombatTests {
 			Assert.False(cc.attackerGroupsOfAttacker[1].isAttacking);
 			play.Run("click Lock Leader", "click Close Combat", "click Switch Player", "DeselectAll", "SelectHex 4 2", "click Lock Leader");
 			Assert.Contains("Group # 1 is not attacking", play.Run("click Close Combat"));
+		}
+	}
+
+	// The Russian leader 8 in a row of his own, the German leader 4 assigned to squad 2: squad 2 dropped on the row past the
+	// Germans' new one is refused, not lost.
+	[Fact]
+	public void ASquadMovedToAnotherRowIsNotLost() {
+		using (Play play = new Play()) {
+			play.Run(SET_UP_LEADER_8_WITH_SQUAD_7);
+			play.Run(TO_CLOSE_COMBAT);
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			play.Run("DeselectAll", "SelectHex 4 2", "AssignUnitToCCGroup 26 1 8", "AssignSMCToCCMMC 26 4 2", "click Lock Leader",
+				"click Switch Player", "DeselectAll", "SelectHex 4 2", "click Lock Leader", "click Switch Player", "DeselectAll", "SelectHex 4 2");
+			Assert.Contains("Error: Row to be assigned to does not exist", play.Run("AssignUnitToCCGroup 26 2 2"));
+			Assert.Equal(new[] { 2, 4 }, cc.attackerGroupsOfAttacker.Single().units.Select(u => u.id));
 		}
 	}
 
