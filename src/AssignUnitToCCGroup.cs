@@ -133,7 +133,7 @@ public class AssignUnitToCCGroupRule : AbstractPhaseRule
 				rowIx = ccA.AssignToGroup(rowIx, u, ccA.attackerUnits, ccA.attackerGroupsOfAttacker, ccA.attackerUnitsToRows);
 				// check if SMC and if yes, move it with its MMC
 				ccA.UpdateSMCAssignments(rowIx, u, ccA.attackerUnits, ccA.attackerGroupsOfAttacker, ccA.attackerUnitsToRows, ccA.attackerSMCLocked);
-				ccA.UpdateAttackStatus(rowIx, ccA.attackerGroupsOfAttacker, ccA.defenderGroupsOfAttacker);
+				ccA.UpdateAttackStatus(ccA.attackerUnitsToRows[u.id], ccA.attackerGroupsOfAttacker, ccA.defenderGroupsOfAttacker);
 			}
 			else if (actor == ww2t.scenario.attacker && u.owner == ww2t.scenario.defender)
 			{
@@ -152,7 +152,7 @@ public class AssignUnitToCCGroupRule : AbstractPhaseRule
 				rowIx = ccA.AssignToGroup(rowIx, u, ccA.defenderUnits, ccA.defenderGroupsOfDefender, ccA.defenderUnitsToRows);
 				// check if SMC and if yes, move it with its MMC
 				ccA.UpdateSMCAssignments(rowIx, u, ccA.defenderUnits, ccA.defenderGroupsOfDefender, ccA.defenderUnitsToRows, ccA.defenderSMCLocked);
-				ccA.UpdateAttackStatus(rowIx, ccA.defenderGroupsOfDefender, ccA.attackerGroupsOfDefender);
+				ccA.UpdateAttackStatus(ccA.defenderUnitsToRows[u.id], ccA.defenderGroupsOfDefender, ccA.attackerGroupsOfDefender);
 			}
 			vM.Log("Assigned Unit to Group");
 			vM.Display("RefreshCCView", ccA.location);

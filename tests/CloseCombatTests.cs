@@ -175,9 +175,10 @@ public class CloseCombatTests {
 	}
 
 	// The Russian leader 8 in a row of his own, the German leader 4 assigned to squad 2: squad 2 dropped on the row past the
-	// Germans' new one is refused, not lost.
+	// Germans' new one is refused, not lost; dropped on the new row, where leader 4 follows it and their old row goes, it attacks from the
+	// row it ends in.
 	[Fact]
-	public void ASquadMovedToAnotherRowIsNotLost() {
+	public void ASquadMovedToAnotherRowIsNotLostAndAttacksFromTheRowItEndsIn() {
 		using (Play play = new Play()) {
 			play.Run(SET_UP_LEADER_8_WITH_SQUAD_7);
 			play.Run(TO_CLOSE_COMBAT);
@@ -186,6 +187,9 @@ public class CloseCombatTests {
 				"click Switch Player", "DeselectAll", "SelectHex 4 2", "click Lock Leader", "click Switch Player", "DeselectAll", "SelectHex 4 2");
 			Assert.Contains("Error: Row to be assigned to does not exist", play.Run("AssignUnitToCCGroup 26 2 2"));
 			Assert.Equal(new[] { 2, 4 }, cc.attackerGroupsOfAttacker.Single().units.Select(u => u.id));
+			Assert.Contains("Assigned Unit to Group", play.Run("AssignUnitToCCGroup 26 1 2"));
+			Assert.Equal(new[] { 2, 4 }, cc.attackerGroupsOfAttacker.Single().units.Select(u => u.id));
+			Assert.True(cc.attackerGroupsOfAttacker[0].isAttacking);
 		}
 	}
 
