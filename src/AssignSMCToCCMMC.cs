@@ -71,8 +71,8 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
 				smc = (SMC)ww2t.GetCounterByID(smcId);
 				mmc = (MMC)ww2t.GetCounterByID(mmcId);
 				if (smc == null || mmc == null ||
-					(actor == ww2t.scenario.attacker && ((!ccA.attackerUnits.Contains(smc)) && (!ccA.defenderUnits.Contains(smc)))) ||
-					(actor == ww2t.scenario.defender && ((!ccA.attackerUnits.Contains(mmc)) && (!ccA.defenderUnits.Contains(mmc)))))
+					((!ccA.attackerUnits.Contains(smc)) && (!ccA.defenderUnits.Contains(smc))) ||
+					((!ccA.attackerUnits.Contains(mmc)) && (!ccA.defenderUnits.Contains(mmc))))
 				{
 					tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC;
 					canDo = false;

@@ -142,6 +142,19 @@ public class CloseCombatTests {
 		}
 	}
 
+	// A leader is assigned only to a squad in the same close combat: squad 3, rallied by leader 4, stays out of it.
+	[Fact]
+	public void ALeaderIsNotAssignedToASquadOutsideTheCloseCombat() {
+		using (Play play = new Play()) {
+			play.Run(Play.SET_UP);
+			play.Run("DeselectAll", "SelectCounter 3", "SelectCounter 4", "Rally");
+			play.Run(TO_CLOSE_COMBAT);
+			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
+			Assert.Contains("Error: Unit is not part of CC in this location", play.Run("DeselectAll", "SelectHex 4 2", "AssignSMCToCCMMC 26 4 3"));
+			Assert.Contains("Assigned SMC to MMC", play.Run("AssignSMCToCCMMC 26 4 2"));
+		}
+	}
+
 	// A unit moved out of a row that it leaves empty: the rows after it move up, and their units with them.
 	[Fact]
 	public void AGroupLeftEmptyIsRemovedAndTheGroupsAfterItMoveUp() {
