@@ -149,7 +149,6 @@ public class CloseCombatTests {
 			play.Run(Play.SET_UP);
 			play.Run("DeselectAll", "SelectCounter 3", "SelectCounter 4", "Rally");
 			play.Run(TO_CLOSE_COMBAT);
-			CloseCombatAttack cc = play.ww2t.scenario.GetCloseCombatAttack(play.ww2t.map.GetLocationByID(26));
 			Assert.Contains("Error: Unit is not part of CC in this location", play.Run("DeselectAll", "SelectHex 4 2", "AssignSMCToCCMMC 26 4 3"));
 			Assert.Contains("Assigned SMC to MMC", play.Run("AssignSMCToCCMMC 26 4 2"));
 		}
