@@ -432,12 +432,7 @@ public class RoutRule : AbstractPhaseRule
 			float mf = GetMFOfShortestPathAndAddToPath(originLocationRout, l, path);
 			if (mf < lowestMF) //Only the targets of the lowest MF stay.
 			{
-				foreach (Location t in targetLocations)
-				{
-					t.hex.isTarget = false;
-					t.hex.RefreshRoutTarget();
-				}
-				targetLocations.Clear();
+				ClearTargetLocations();
 				paths.Clear();
 			}
 			if (mf <= lowestMF)
@@ -555,12 +550,7 @@ public class RoutRule : AbstractPhaseRule
 			targetLocations = new List<Location>();
 		}else
 		{
-			foreach (Location l in targetLocations)
-			{
-				l.hex.isTarget = false;
-				l.hex.RefreshRoutTarget();
-			}
-			targetLocations.Clear();
+			ClearTargetLocations();
 		}
 		if(nonEnterableLocations != null)
 		{
@@ -571,6 +561,16 @@ public class RoutRule : AbstractPhaseRule
 			paths.Clear();
 			vM.Display("RefreshRoutPaths", paths);
 		}
+	}
+
+	private void ClearTargetLocations()
+	{
+		foreach (Location l in targetLocations)
+		{
+			l.hex.isTarget = false;
+			l.hex.RefreshRoutTarget();
+		}
+		targetLocations.Clear();
 	}
 
 	public bool Command_AskCanRout(string actor, string item)
