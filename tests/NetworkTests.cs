@@ -109,6 +109,32 @@ public class NetworkTests : IDisposable {
 		}
 	}
 
+	// A LAN client told to start by the host (UnityNetSync.ReceiveStartGamePlay) loads the same scenario and starts
+	// on the host's scenario hash; another hash is a different scenario, and the match doesn't start.
+	[Fact]
+	public void ALANClientStartsOnlyOnTheHostsScenarioHash() {
+		string hostsHash;
+		using (Play host = new Play()) {
+			host.Run("click Play Match", "click LAN (Host)", "click TestMatch", "click Load", "");
+			UnityEngine.Network.PlayerConnects("127.0.0.2");
+			host.Run("");
+			hostsHash = host.ww2t.scenarioPlayer.scenarioMD5;
+		}
+		foreach (string hash in new[] { new string('0', hostsHash.Length), hostsHash }) {
+			using (Play client = new Play()) {
+				client.Run("click Play Match");
+				ScenarioPlayer sP = client.ww2t.scenarioPlayer;
+				sP.multiPlayerChoice = Scenario.MULTIPLAYER_TYPE_LAN;
+				sP.masterOrClientChoice = ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT;
+				sP.matchFileNameChoice = "TestMatch";
+				sP.scenarioFileNameChoice = "TestScenario";
+				sP.attackerOrDefenderChoice = Scenario.SCENARIO_DEFENDER;
+				sP.StartMatch(1, hash, false, "v0.1.61a");
+				Assert.Equal((hash == hostsHash, hash == hostsHash), (client.ww2t.match != null, sP.isScenarioHashInSync));
+			}
+		}
+	}
+
 	// A LAN client that exits play stops listening for the host's broadcast, and the closed listener ends its
 	// pending receive without an exception (time and again, as the end of a receive races with the close).
 	[Fact]
